@@ -96,7 +96,7 @@ public class AnimController : MonoBehaviour {
                     Debug.Log("1");
                     Debug.Log("2");
                     Debug.Log("3");
-                    if (SwapFaces.Instance._newSprite != null)
+                    if (SwapFaces.Instance._swappedSprite != null)
                     {
                         Debug.Log("4");
                         SwapFaces.Instance.SetSprite();

@@ -42,8 +42,10 @@ public class Control : MonoBehaviour {
 	[HideInInspector]public static bool touch_rel ;
 	[HideInInspector]public static bool back_press;
 	float blockall = 1.0f;
+	public static Control Instance;
 
 	void Start () {
+		Instance = this;
 		Resources.UnloadUnusedAssets();
 		static_sfx_click = sfx_click;
 		static_sfx_burn = sfx_burn;
@@ -150,6 +152,14 @@ public class Control : MonoBehaviour {
 		return zoom_mode;
 	}
 	
+	/// <summary>
+	/// One buzz; the other pattern is two.
+	/// </summary>
+	public void Vibration (bool other = false) {
+		Handheld.Vibrate();
+		if (other) Handheld.Vibrate();
+	}
+
 	public static void PlayClick () {
 		Camera.main.GetComponent<AudioSource>().PlayOneShot(static_sfx_click);
 	}

@@ -149,7 +149,8 @@ public class EditTool : MonoBehaviour
 
     public void MoveOrScale(RectTransform myRect)
     {
-
+        if (Input.touchCount == 1) MoveImage(myRect);
+        else if (Input.touchCount == 2) ScaleImage(myRect);
     }
     /// <summary>
     /// Re-running Start rebuilds the sprite from selectedTexture, which discards earlier crops and

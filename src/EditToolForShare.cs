@@ -416,8 +416,8 @@ public class EditToolForShare : MonoBehaviour
 
 	private void UpdateMask()
 	{
-		float x = Points[0].position.x - Points[3].position.x;
-		float y = Points[0].position.y + Points[2].position.y;
+		float x = Points[3].position.x - Points[0].position.x;
+		float y = Points[0].position.y - Points[2].position.y;
 		maskRect.SetSize(new Vector2(x, y));
 		maskRect.SetLeftTopPosition(Points[0].position);
 		maskRect.SetRightTopPosition(Points[1].position);

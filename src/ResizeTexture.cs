@@ -53,10 +53,10 @@ public class ResizeTexture : MonoBehaviour
 			if (pFilterMode == ImageFilterMode.Nearest)
 			{
 				//*** Nearest neighbour (testing)
-				vCenter.x = Mathf.Round(vCenter.x);
-				// Rounding can reach the source width or height on the last column or row, which
-				// indexes one pixel past that edge.
-				vCenter.y = Mathf.Round(vCenter.y);
+				vCenter.x = Mathf.Min(Mathf.Round(vCenter.x), vSourceSize.x - 1);
+				// Rounding can reach the source width or height on the last column or row, so the
+				// sample is kept on that edge.
+				vCenter.y = Mathf.Min(Mathf.Round(vCenter.y), vSourceSize.y - 1);
 
 				//*** Calculate source index
 				int xSourceIndex = (int)((vCenter.y * vSourceSize.x) + vCenter.x);
@@ -68,6 +68,10 @@ public class ResizeTexture : MonoBehaviour
 			//*** Bilinear
 			else if (pFilterMode == ImageFilterMode.Biliner)
 			{
+				// Past the last column or row the Ceil samples would leave the picture, so the
+				// point is kept on that edge.
+				vCenter.x = Mathf.Min(vCenter.x, vSourceSize.x - 1);
+				vCenter.y = Mathf.Min(vCenter.y, vSourceSize.y - 1);
 				//*** Get Ratios
 				float xRatioX = vCenter.x - Mathf.Floor(vCenter.x);
 				float xRatioY = vCenter.y - Mathf.Floor(vCenter.y);

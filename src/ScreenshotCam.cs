@@ -52,6 +52,7 @@ public class ScreenshotCam : MonoBehaviour {
 		{
 			UM_ShareUtility.ShareMedia(string.Empty, GetText(), tex);
 		}
+		if (trg.name != "btn_save") ShareMenu.share_finished = true;
 		Destroy(tex);
 	}
 

@@ -1,6 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using System.Collections;
+using UnityEngine.SceneManagement;
 
 public class ShareMenu : MonoBehaviour {
     public static bool share_finished;
@@ -86,6 +87,16 @@ public class ShareMenu : MonoBehaviour {
         Control.PlayClick();
         trg = btn;
         StartCoroutine(ShareImage());
+    }
+
+    /// <summary>
+    /// Opens the swapped picture in the editor to crop it, then share it to the icon's service.
+    /// </summary>
+    public void CropAndShare(GameObject btn) {
+        EditTool.IsShare = true;
+        EditTool.shareName = btn.name;
+        EditTool.selectedTexture = SwapFaces.Instance._swappedSprite.texture;
+        SceneManager.LoadScene("EditingScene");
     }
 
     public void Toggle() {

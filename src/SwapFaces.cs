@@ -410,6 +410,15 @@ public class SwapFaces : MonoBehaviour
 		_isOriginal = !_isOriginal;
 	}
 
+	/// <summary>
+	/// Shows the swapped picture again; the next ShowOriginalPhoto shows the original.
+	/// </summary>
+	public void SetSprite ()
+	{
+		newImage.sprite = _swappedSprite;
+		_isOriginal = true;
+	}
+
 	public void SaveSwappedImageToGallery ()
 	{
 		Singleton<UM_Camera>.Instance.SaveImageToGalalry (_swappedSprite.texture);

@@ -25,8 +25,7 @@ public class UnityAd : MonoBehaviour {
 
 	// Use this for initialization
 	void Start () {
-		// Awake has always set instance by now, so this block does not run in the shown flow.
-		if (instance == null)
+		if (instance == this)
 		{
 			instance = this;
 			Advertisement.Initialize ("YOUR_UNITY_ADS_GAME_ID", false);

@@ -17,10 +17,10 @@ public class VideoEncoder : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Returns true only while jc has not been created.
+	/// Returns true once jc has been created.
 	/// </summary>
 	public static bool IsInited(){
-		return (jc == null) ? true : false;
+		return (jc == null) ? false : true;
 	}
 		
 	public static string GetLocation(){
