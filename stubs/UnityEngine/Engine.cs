@@ -63,6 +63,11 @@ namespace UnityEngine
             Tick = null; ActiveScene = ""; FrameCount = 0; building = 0;
             Time.time = Time.unscaledTime = 0; Time.deltaTime = 0;
             Input.Reset();
+            Screen.width = 1080; Screen.height = 1920; SystemInfo.systemMemorySize = 2048;
+            Application.systemLanguage = SystemLanguage.English; Application.microphoneAllowed = true; Application.lastOpenedURL = null;
+            Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+            Handheld.vibrations = 0; RenderTexture.active = null; PlayerPrefs.Reload();
+            lock (Debug.lines) Debug.lines.Clear();
         }
 
         internal static void Register(GameObject go) => objects.Add(go);
