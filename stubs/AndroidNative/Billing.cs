@@ -100,6 +100,8 @@ public static class AndroidInAppPurchaseManager
         public void SetProductDetails(string sku, string localizedPrice) => prices[sku] = localizedPrice;
         /// <summary>The account already owns this product.</summary>
         public void Own(string sku) => owned.Add(sku);
+        /// <summary>Back to a new client (AppTest's reset calls it on the static Client).</summary>
+        public void Clear() { Added.Clear(); Consumed.Clear(); Connects = 0; payNext = false; }
     }
 
     public class BillingInventory

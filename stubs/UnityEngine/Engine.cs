@@ -120,7 +120,7 @@ namespace UnityEngine
             foreach (var t in Hierarchy(go.transform))
             {
                 var g = t.gameObject;
-                if (!g.activeSelf) continue;
+                if (!g.activeSelf && g != go) continue;
                 if (nowActive)
                 {
                     if (!g.activeInHierarchy) continue;
@@ -362,6 +362,8 @@ namespace UnityEngine
             foreach (var d in destroys.ToArray()) if (d.at <= Time.time) { destroys.Remove(d); DestroyNow(d.obj); }
             Input.EndFrame();
             foreach (var l in loads.ToArray()) { loads.Remove(l); LoadNow(l.scene); l.op.isDone = true; }
+            // What a loaded scene's Awake destroys goes before its Start, as in Unity.
+            foreach (var d in destroys.ToArray()) if (d.at <= Time.time) { destroys.Remove(d); DestroyNow(d.obj); }
         }
 
         static void ForEachActive(string message)
