@@ -104,7 +104,7 @@ public static class Host
         return System.Convert.ChangeType(value, type, CultureInfo.InvariantCulture);
     }
 
-    static string Format(object v) => v is IFormattable f ? f.ToString(null, CultureInfo.InvariantCulture) : v?.ToString() ?? "null";
+    static string Format(object v) => v is Texture t ? t.width + "x" + t.height : v is IFormattable f ? f.ToString(null, CultureInfo.InvariantCulture) : v?.ToString() ?? "null";
 
     sealed class Accessor
     {

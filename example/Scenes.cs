@@ -266,10 +266,10 @@ public static class Scenes
     /// <summary>The editing screen; the older EditToolForShare gets the same objects.</summary>
     static void Editing(bool older)
     {
-        MainCamera();
+        var camera = MainCamera();
         var canvas = Canvas();
         var editImage = Img("editImage", canvas);
-        var mask = Img("maskRect", editImage.transform).rectTransform;
+        var mask = Img("maskRect", editImage.transform, false).rectTransform; // shown with the edit panel
         var maskChild = Img("maskChildRect", mask).rectTransform;
         var border = UI("borderRect", canvas);
         var panel = UI("EditPanel", canvas, 1080, 300);
@@ -285,6 +285,8 @@ public static class Scenes
         testPhoto = null;
         if (older)
         {
+            // The older script mixes world and canvas positions: its canvas is at world scale, one unit a pixel.
+            camera.orthographicSize = Screen.height / 2f; canvas.localScale = Vector3.one;
             var tool = Add<EditToolForShare>(Obj("EditTool"));
             tool.editImage = editImage; tool.maskRect = mask; tool.maskChildRect = maskChild; tool.borderRect = border;
             tool.editElementsRect = elements; tool.canvasRect = canvas; tool.Points = points; tool.Points2 = new RectTransform[0];

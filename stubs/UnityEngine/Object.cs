@@ -68,6 +68,7 @@ namespace UnityEngine
             this.name = name;
             transform = Array.IndexOf(components, typeof(RectTransform)) >= 0 ? new RectTransform() : new Transform();
             transform.attach(this);
+            this.components.Add(transform); // the Transform is a component, first, as in Unity
             Engine.Register(this);
             foreach (var t in components) if (t != typeof(RectTransform) && t != typeof(Transform)) AddComponent(t);
         }
