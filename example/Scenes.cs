@@ -237,7 +237,7 @@ public static class Scenes
         Add<FaceRotator>(talking);
         var face = Add<VoiceMouthCropFaceSync>(talking);
         menu.talkingFace = face;
-        face.mainImg = Img("Mouth", canvas);
+        face.mainImg = Img("Mouth", talking.transform);
         face.animSprites = new[] { Art("bubble1"), Art("bubble2") };
         var prefabs = Obj("Prefabs", null, false);
         var bubble = UI("Bubble", prefabs.transform);

@@ -25,13 +25,16 @@ public abstract class AppTest : IDisposable
         if (start) Host.Start();
     }
 
+    // The first values of the statics (re-running a type initializer does nothing on .NET 10).
+    static readonly System.Collections.Generic.Dictionary<FieldInfo, object> first = new();
+
     static void ResetStatics(Type type)
     {
         bool rerun = true;
         foreach (var f in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
         {
             if (f.IsLiteral) continue;
-            if (!f.IsInitOnly) f.SetValue(null, null);
+            if (!f.IsInitOnly) f.SetValue(null, first.TryGetValue(f, out var v) ? v : first[f] = f.GetValue(null));
             else { rerun = false; f.FieldType.GetMethod("Clear", Type.EmptyTypes)?.Invoke(f.GetValue(null), null); }
         }
         if (rerun) type.TypeInitializer?.Invoke(null, null);

@@ -98,6 +98,7 @@ namespace UnityEngine
         public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
         public Component GetComponent(Type type)
         {
+            if (type.IsInstanceOfType(transform)) return transform;
             foreach (var c in components) if (type.IsInstanceOfType(c) && !c.destroyed) return c;
             return null;
         }
@@ -136,6 +137,7 @@ namespace UnityEngine
         GameObject owner;
         internal void attach(GameObject go) { owner = go; name = go.name; }
         public GameObject gameObject => owner;
+        public new string name { get => owner.name; set => owner.name = value; } // the GameObject's, as in Unity
         public Transform transform => owner.transform;
         public string tag { get => owner.tag; set => owner.tag = value; }
         public T GetComponent<T>() => owner.GetComponent<T>();
