@@ -231,7 +231,7 @@ public static class Scenes
         bonus.main = menu.photoSelector;
 
         // The talking face, hidden until a swap puts it on.
-        var talking = Obj("TalkingFace", null, false);
+        var talking = UI("TalkingFace", canvas, 100, 100, false).gameObject;
         Add<VoiceRepeater>(talking);
         Add<AudioSource>(talking);
         Add<FaceRotator>(talking);

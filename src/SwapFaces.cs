@@ -47,7 +47,7 @@ public class SwapFaces : MonoBehaviour
 	List<OpenCVForUnity.Rect> detectResult;
 	[HideInInspector]
 	public List<List<Vector2>> landmarkPoints;
-	private DlibFaceLandmarkDetector.FaceLandmarkDetector faceLandmarkDetector;
+	private static DlibFaceLandmarkDetector.FaceLandmarkDetector faceLandmarkDetector;
 	FrontalFaceParam frontalFaceParam;
 	public Image newImage;
 	bool _isOriginal;

@@ -49,6 +49,8 @@ public class SwapTests : SwapFlow
         Assert.Same(swap._swappedSprite.texture, SwapFaces.editedTexture);
         Assert.NotSame(swap, Find<SwapFaces>());
         Assert.True(Obj("RecentPhotos").activeSelf && Obj("PhotoMenu").activeSelf && !MenuControl.isTwoImages);
+        Run(Press);
+        Assert.NotNull(Find<SwapFaces>()._swappedSprite);
     }
 
     [Fact]

@@ -232,7 +232,7 @@ namespace UnityEngine
             {
                 if (c.done || c.owner.destroyed) { coroutines.Remove(c); continue; }
                 if (c.waitFor != null) { if (!c.waitFor()) continue; c.waitFor = null; }
-                else if (c.waitUntil > Time.time) continue;
+                else if (c.waitUntil > Time.time + 1e-4f) continue; // 0.1 ms: the float clock's rounding, so 3 frames of 1/30 s make 0.1 s
                 c.waitUntil = 0;
                 Step(c);
             }
