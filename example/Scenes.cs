@@ -231,13 +231,13 @@ public static class Scenes
         bonus.main = menu.photoSelector;
 
         // The talking face, hidden until a swap puts it on.
-        var talking = Obj("TalkingFace", null, false);
+        var talking = UI("TalkingFace", canvas, 100, 100, false).gameObject;
         Add<VoiceRepeater>(talking);
         Add<AudioSource>(talking);
         Add<FaceRotator>(talking);
         var face = Add<VoiceMouthCropFaceSync>(talking);
         menu.talkingFace = face;
-        face.mainImg = Img("Mouth", canvas);
+        face.mainImg = Img("Mouth", talking.transform);
         face.animSprites = new[] { Art("bubble1"), Art("bubble2") };
         var prefabs = Obj("Prefabs", null, false);
         var bubble = UI("Bubble", prefabs.transform);
