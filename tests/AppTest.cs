@@ -25,16 +25,18 @@ public abstract class AppTest : IDisposable
         if (start) Host.Start();
     }
 
+    // Each static's value as its type initializer left it, kept at the first test (an initializer
+    // does not run twice).
+    static readonly System.Collections.Generic.Dictionary<FieldInfo, object> firstValues = new System.Collections.Generic.Dictionary<FieldInfo, object>();
+
     static void ResetStatics(Type type)
     {
-        bool rerun = true;
         foreach (var f in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
         {
             if (f.IsLiteral) continue;
-            if (!f.IsInitOnly) f.SetValue(null, null);
-            else { rerun = false; f.FieldType.GetMethod("Clear", Type.EmptyTypes)?.Invoke(f.GetValue(null), null); }
+            if (!f.IsInitOnly) { if (!firstValues.TryGetValue(f, out var v)) firstValues[f] = v = f.GetValue(null); f.SetValue(null, v); }
+            else f.FieldType.GetMethod("Clear", Type.EmptyTypes)?.Invoke(f.GetValue(null), null);
         }
-        if (rerun) type.TypeInitializer?.Invoke(null, null);
     }
 
     protected static void Run(params string[] script)

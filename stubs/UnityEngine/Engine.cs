@@ -344,6 +344,8 @@ namespace UnityEngine
         /// <summary>Runs one frame of deltaTime seconds.</summary>
         public static void Frame(float deltaTime)
         {
+            // While a web request is out, frames take their real time, as on the phone.
+            if (WWW.pending > 0) System.Threading.Thread.Sleep((int)(deltaTime * 1000));
             Time.deltaTime = Time.unscaledDeltaTime = deltaTime;
             Time.time += deltaTime; Time.unscaledTime += deltaTime;
             FrameCount++;

@@ -16,6 +16,7 @@ namespace UnityEngine
         byte[] body;
         Texture2D tex;
         string failure;
+        internal static int pending;
 
         public WWW(string url)
         {
@@ -23,6 +24,7 @@ namespace UnityEngine
             var proxy = Environment.GetEnvironmentVariable("http_proxy");
             var handler = new HttpClientHandler { UseProxy = !string.IsNullOrEmpty(proxy), Proxy = string.IsNullOrEmpty(proxy) ? null : new WebProxy(proxy) };
             var client = new HttpClient(handler) { Timeout = TimeSpan.FromSeconds(10) };
+            System.Threading.Interlocked.Increment(ref pending);
             request = Task.Run(async () =>
             {
                 try
@@ -33,6 +35,7 @@ namespace UnityEngine
                     return r;
                 }
                 catch (Exception e) { failure = e.InnerException?.Message ?? e.Message; body = new byte[0]; return null; }
+                finally { System.Threading.Interlocked.Decrement(ref pending); }
             });
         }
 
