@@ -78,7 +78,8 @@ public class PhotoSelector : MonoBehaviour
 		if (needShowResult)
 		{
 			needShowResult = false;
-			SwapFaces.Instance.saveB.SetActive(true);
+			// SwapFaces.Instance is set in its Start, which may come after this one.
+			FindObjectOfType<SwapFaces>().saveB.SetActive(true);
 		}
 	}
 
