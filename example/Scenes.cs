@@ -97,7 +97,8 @@ public static class Scenes
         Add<DlibLoader>(Obj("DlibLoader"));
         Add<ShowAdmob>(Obj("ShowAdmob"));
         Add<UnityAd>(Obj("UnityAd"));
-        Add<GooglePaymentManager>(Obj("GooglePaymentManager"));
+        var payment = Add<GooglePaymentManager>(Obj("GooglePaymentManager"));
+        Add<iOSPaymentManager>(payment);
     }
 
     static void FaceSwapper()
@@ -135,13 +136,19 @@ public static class Scenes
 
         // The photo, the swap and its effects.
         var photo = Obj("StonePhoto");
+        Add<MeshRenderer>(photo).sharedMaterial = Resources.Load<Material>("Material/StoneCrush_Main");
+        var sort = Add<ForceSortLayer>(photo);
+        sort.sortLayer = "Photo";
+        sort.layerorder = 1;
         var anim = Add<AnimController>(photo);
         anim.BurnAnimator = Add<Animator>(Obj("Burn", photo.transform, false));
         anim.GlassAnimator = Add<Animator>(Obj("Glass", photo.transform, false));
         anim.WallAnimator = Add<Animator>(Obj("Wall", photo.transform));
         anim.StonePhotoShatter = Obj("StonePhotoShatter", photo.transform, false);
+        Add<MeshRenderer>(anim.StonePhotoShatter);
         anim.Lightning = Add<ParticleSystem>(Obj("Lightning", photo.transform));
         anim.Explosion = Add<ParticleSystem>(Obj("Explosion", photo.transform));
+        Add<Descaler>(anim.Explosion);
         var swapGo = Obj("SwapFaces");
         var swap = Add<SwapFaces>(swapGo);
         Add<ShakingLogic>(swapGo);
@@ -149,6 +156,10 @@ public static class Scenes
         swap.canvasRect = canvas;
         swap.swapAnimator = Add<Animator>(Obj("SwapAnimation", null, false));
         swap.fog = Add<ParticleSystem>(Obj("Fog"));
+        Add<AutoResizer>(swap.fog);
+        var fogLock = Add<ModelLock>(swap.fog);
+        fogLock.target = photo;
+        fogLock.offset = Vector3.up;
         swap.newImage = Img("NewImage", canvas);
         Img("logo_share", swap.newImage.transform).enabled = false;
         swap.ShuffleButton = Add<Button>(Img("ShuffleButton", canvas)).gameObject;
@@ -258,6 +269,7 @@ public static class Scenes
         Add<Button>(Img("DeleteAllAds_Btn", shop.androidVersion.transform));
         shop.vipButton = Add<Button>(Img("VipButton", shop.androidVersion.transform));
         shop.statusPopup = Img("StatusPopup", shop.transform, false).gameObject;
+        Add<StatusPopup>(shop.statusPopup);
         shop.statusPopupLbl = Label("StatusText", shop.statusPopup.transform);
         shop.statusPopupBtn = Img("StatusClose", shop.statusPopup.transform).gameObject;
         return shop;

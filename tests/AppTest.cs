@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Reflection.Emit;
 using UnityEngine;
 using Xunit;
 
@@ -34,7 +35,13 @@ public abstract class AppTest : IDisposable
             if (!f.IsInitOnly) f.SetValue(null, null);
             else { rerun = false; f.FieldType.GetMethod("Clear", Type.EmptyTypes)?.Invoke(f.GetValue(null), null); }
         }
-        if (rerun) type.TypeInitializer?.Invoke(null, null);
+        if (!rerun || type.TypeInitializer == null) return;
+        // Reflection's Invoke does not run a type initializer again; a call from a dynamic method does.
+        var init = new DynamicMethod("rerun", null, Type.EmptyTypes, type.Module, true);
+        var il = init.GetILGenerator();
+        il.Emit(OpCodes.Call, type.TypeInitializer);
+        il.Emit(OpCodes.Ret);
+        init.Invoke(null, null);
     }
 
     protected static void Run(params string[] script)
