@@ -16,7 +16,11 @@ public static class Host
     {
         Start();
         var script = args.Length > 0 ? File.ReadAllLines(args[0]) : Console.In.ReadToEnd().Split('\n');
-        foreach (var line in script) Execute(line);
+        foreach (var line in script)
+        {
+            try { Execute(line); }
+            catch (Exception e) { Console.WriteLine("error: " + (e.InnerException ?? e).Message); }
+        }
         PlayerPrefs.Save();
     }
 
