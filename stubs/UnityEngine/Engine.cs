@@ -9,7 +9,6 @@ using System.Reflection;
 namespace UnityEngine
 {
     public class YieldInstruction { }
-    public class CustomYieldInstruction : YieldInstruction { }
 
     public sealed class WaitForSeconds : YieldInstruction
     {
@@ -21,7 +20,6 @@ namespace UnityEngine
     {
         public bool isDone { get; internal set; }
         public float progress => isDone ? 1f : 0f;
-        public bool allowSceneActivation = true;
     }
 
     public sealed class Coroutine : YieldInstruction
@@ -240,8 +238,6 @@ namespace UnityEngine
 
         // Invoke and Destroy
         internal static void Invoke(MonoBehaviour mb, string method, float t) => invokes.Add((mb, method, Time.time + t));
-        internal static void CancelInvoke(MonoBehaviour mb) => invokes.RemoveAll(i => i.mb == (object)mb);
-        internal static bool IsInvoking(MonoBehaviour mb, string m) => invokes.Any(i => i.mb == (object)mb && i.method == m);
 
         internal static void Destroy(Object obj, float t)
         {
@@ -344,8 +340,9 @@ namespace UnityEngine
         /// <summary>Runs one frame of deltaTime seconds.</summary>
         public static void Frame(float deltaTime)
         {
-            // While a web request is out, frames take their real time, as on the phone.
-            if (WWW.pending > 0) System.Threading.Thread.Sleep((int)(deltaTime * 1000));
+            // A frame gives the app's worker threads (the swap, the detector's preload) time to run,
+            // as a phone's frame does; while a web request is out it takes its real time.
+            System.Threading.Thread.Sleep(WWW.pending > 0 ? (int)(deltaTime * 1000) : 1);
             Time.deltaTime = Time.unscaledDeltaTime = deltaTime;
             Time.time += deltaTime; Time.unscaledTime += deltaTime;
             FrameCount++;

@@ -63,7 +63,6 @@ namespace UnityEngine
     {
         static readonly JsonSerializerOptions options = new JsonSerializerOptions { IncludeFields = true };
         public static T FromJson<T>(string json) => JsonSerializer.Deserialize<T>(json, options);
-        public static string ToJson(object o) => JsonSerializer.Serialize(o, o.GetType(), options);
     }
 
     /// <summary>Names the Java class that a stand-in class plays (its static methods answer CallStatic).</summary>
@@ -96,8 +95,6 @@ namespace UnityEngine
         }
         public void CallStatic(string method, params object[] args) => Run(method, args, true);
         public T CallStatic<T>(string method, params object[] args) => (T)Run(method, args, true);
-        public void Call(string method, params object[] args) => Run(method, args, false);
-        public T Call<T>(string method, params object[] args) => (T)Run(method, args, false);
         public T GetStatic<T>(string field)
         {
             var v = type.GetField(field, BindingFlags.Static | BindingFlags.Public)?.GetValue(null) ?? type.GetProperty(field)?.GetValue(null);

@@ -10,7 +10,6 @@ namespace UnityEngine
     {
         internal bool destroyed;
         public string name { get; set; }
-        public HideFlags hideFlags;
 
         public static bool operator ==(Object a, Object b)
         {
@@ -35,12 +34,8 @@ namespace UnityEngine
         public static Object Instantiate(Object original)
         {
             if (original is Component c) return Engine.Clone(c.gameObject).GetComponent(c.GetType());
-            if (original is GameObject g) return Engine.Clone(g);
-            var copy = (Object)original.MemberwiseCloneObject();
-            copy.name = original.name + "(Clone)";
-            return copy;
+            return Engine.Clone((GameObject)original);
         }
-        internal object MemberwiseCloneObject() => MemberwiseClone();
         public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
         public static Object FindObjectOfType(Type type)
         {
@@ -51,8 +46,6 @@ namespace UnityEngine
             return null;
         }
     }
-
-    public enum HideFlags { None = 0, HideAndDontSave = 61 }
 
     public sealed class GameObject : Object
     {
@@ -108,7 +101,6 @@ namespace UnityEngine
             return null;
         }
         public T[] GetComponents<T>() => transform.GetComponents<T>();
-        public T GetComponentInChildren<T>() => transform.GetComponentInChildren<T>();
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => transform.GetComponentsInChildren<T>(includeInactive);
 
         public static GameObject Find(string name)
@@ -117,20 +109,16 @@ namespace UnityEngine
             return null;
         }
 
-        public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
+        public void SendMessage(string methodName, object value = null)
         {
             bool found = false;
             if (activeInHierarchy)
                 foreach (var c in components.ToArray())
                     if (c is MonoBehaviour mb && Engine.Call(mb, methodName, value, true)) found = true;
-            if (!found && options == SendMessageOptions.RequireReceiver)
+            if (!found)
                 Debug.LogError("SendMessage " + methodName + " has no receiver on " + name);
         }
-        public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName, null, options);
-        public bool CompareTag(string t) => tag == t;
     }
-
-    public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
 
     public class Component : Object
     {
@@ -144,7 +132,6 @@ namespace UnityEngine
         public Component GetComponent(Type type) => owner.GetComponent(type);
         public Component GetComponent(string type) => owner.GetComponent(type);
         public T[] GetComponents<T>() => transform.GetComponents<T>();
-        public T GetComponentInChildren<T>() => transform.GetComponentInChildren<T>();
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => transform.GetComponentsInChildren<T>(includeInactive);
         public void SendMessage(string methodName, object value = null) => owner.SendMessage(methodName, value);
     }
@@ -168,7 +155,6 @@ namespace UnityEngine
     public class MonoBehaviour : Behaviour
     {
         internal bool awoken, started;
-        public bool useGUILayout;
         public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine, null);
         public Coroutine StartCoroutine(string methodName, object value = null)
         {
@@ -180,9 +166,6 @@ namespace UnityEngine
         public void StopCoroutine(IEnumerator routine) => Engine.StopCoroutines(this, c => c.Runs(routine));
         public void StopAllCoroutines() => Engine.StopCoroutines(this, c => true);
         public void Invoke(string methodName, float time) => Engine.Invoke(this, methodName, time);
-        public void CancelInvoke() => Engine.CancelInvoke(this);
-        public bool IsInvoking(string methodName) => Engine.IsInvoking(this, methodName);
-        public static void print(object message) => Debug.Log(message);
     }
 
     public class Transform : Component, IEnumerable
@@ -224,7 +207,6 @@ namespace UnityEngine
         public Vector3 lossyScale => parentValue == null ? localScale : Vector3.Scale(parentValue.lossyScale, localScale);
         public Quaternion rotation { get => localRotation; set => localRotation = value; }
         public Vector3 eulerAngles { get => euler; set => euler = value; }
-        public Vector3 localEulerAngles { get => euler; set => euler = value; }
         public Vector3 right => Vector3.right;
         public Vector3 up => Vector3.up;
         public Vector3 forward => Vector3.forward;
@@ -242,11 +224,6 @@ namespace UnityEngine
             var list = new List<T>();
             foreach (var c in gameObject.components) if (c is T t && !c.destroyed) list.Add(t);
             return list.ToArray();
-        }
-        public new T GetComponentInChildren<T>()
-        {
-            var all = GetComponentsInChildren<T>(false);
-            return all.Length > 0 ? all[0] : default;
         }
         public new T[] GetComponentsInChildren<T>(bool includeInactive = false)
         {
@@ -266,15 +243,11 @@ namespace UnityEngine
     {
         public Vector2 sizeDelta = new Vector2(100, 100);
         public Vector2 pivot = new Vector2(0.5f, 0.5f);
-        public Vector2 anchorMin = new Vector2(0.5f, 0.5f), anchorMax = new Vector2(0.5f, 0.5f);
-        public Vector2 anchoredPosition { get => localPosition; set => localPosition = new Vector3(value.x, value.y, localPosition.z); }
         public Rect rect => new Rect(-pivot.x * sizeDelta.x, -pivot.y * sizeDelta.y, sizeDelta.x, sizeDelta.y);
     }
 
     [AttributeUsage(AttributeTargets.All)] public class HideInInspector : Attribute { }
-    [AttributeUsage(AttributeTargets.Field)] public class SerializeField : Attribute { }
     [AttributeUsage(AttributeTargets.Field)] public class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
     [AttributeUsage(AttributeTargets.Class)] public class AddComponentMenu : Attribute { public AddComponentMenu(string menu) { } }
     [AttributeUsage(AttributeTargets.Class)] public class ExecuteInEditMode : Attribute { }
-    [AttributeUsage(AttributeTargets.Class)] public class RequireComponent : Attribute { public RequireComponent(Type t) { } }
 }

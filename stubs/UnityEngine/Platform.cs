@@ -10,7 +10,6 @@ namespace UnityEngine
     public static class Time
     {
         public static float deltaTime, unscaledDeltaTime, time, unscaledTime;
-        public static float timeScale = 1f;
         public static int frameCount => Engine.FrameCount;
     }
 
@@ -19,10 +18,8 @@ namespace UnityEngine
 
     public struct Touch
     {
-        public int fingerId;
         public Vector2 position, deltaPosition;
         public TouchPhase phase;
-        public int tapCount;
     }
 
     /// <summary>Set by the host: fingers, mouse, accelerometer and keys.</summary>
@@ -30,7 +27,7 @@ namespace UnityEngine
     {
         static Touch[] fingers = new Touch[0];
         static readonly HashSet<KeyCode> keysDown = new HashSet<KeyCode>();
-        static bool mouseHeld, mouseUp, mouseDown;
+        static bool mouseHeld, mouseUp;
         public static Vector3 mousePosition, acceleration = new Vector3(0, 0, -1);
         public static float scrollWheel;
         public static bool simulateMouseWithTouches = true;
@@ -39,7 +36,6 @@ namespace UnityEngine
         public static int touchCount => fingers.Length;
         public static Touch GetTouch(int i) => fingers[i];
         public static bool GetMouseButton(int b) => b == 0 && mouseHeld;
-        public static bool GetMouseButtonDown(int b) => b == 0 && mouseDown;
         public static bool GetMouseButtonUp(int b) => b == 0 && mouseUp;
         public static bool GetKeyDown(KeyCode k) => keysDown.Contains(k);
         public static float GetAxis(string axis) => axis == "Mouse ScrollWheel" ? scrollWheel : 0f;
@@ -52,10 +48,9 @@ namespace UnityEngine
             {
                 bool had = i < fingers.Length && fingers[i].phase != TouchPhase.Ended;
                 var delta = had ? points[i] - fingers[i].position : Vector2.zero;
-                now[i] = new Touch { fingerId = i, position = points[i], deltaPosition = delta, tapCount = 1,
+                now[i] = new Touch { position = points[i], deltaPosition = delta,
                     phase = !had ? TouchPhase.Began : delta.magnitude > 0 ? TouchPhase.Moved : TouchPhase.Stationary };
             }
-            mouseDown = !mouseHeld && points.Length > 0;
             mouseHeld = points.Length > 0;
             if (mouseHeld) mousePosition = points[0];
             fingers = now;
@@ -66,7 +61,7 @@ namespace UnityEngine
         {
             for (int i = 0; i < fingers.Length; i++) { fingers[i].phase = TouchPhase.Ended; fingers[i].deltaPosition = Vector2.zero; }
             mouseUp = mouseHeld;
-            mouseHeld = mouseDown = false;
+            mouseHeld = false;
         }
 
         public static void PressKey(KeyCode k) => keysDown.Add(k);
@@ -76,13 +71,13 @@ namespace UnityEngine
         {
             fingers = fingers.Where(t => t.phase != TouchPhase.Ended).Select(t => { t.deltaPosition = Vector2.zero; t.phase = TouchPhase.Stationary; return t; }).ToArray();
             keysDown.Clear();
-            mouseUp = mouseDown = false;
+            mouseUp = false;
             scrollWheel = 0;
         }
 
         internal static void Reset()
         {
-            fingers = new Touch[0]; keysDown.Clear(); mouseHeld = mouseUp = mouseDown = false;
+            fingers = new Touch[0]; keysDown.Clear(); mouseHeld = mouseUp = false;
             scrollWheel = 0; acceleration = new Vector3(0, 0, -1); mousePosition = Vector3.zero;
         }
     }
@@ -113,7 +108,6 @@ namespace UnityEngine
     public enum SystemLanguage { Belarusian = 2, English = 10, French = 14, German = 15, Italian = 21, Portuguese = 28, Russian = 30, Spanish = 34, Ukrainian = 38, Unknown = 42 }
     public enum UserAuthorization { WebCam = 1, Microphone = 2 }
     public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
-    public enum RuntimePlatform { Android = 11 }
 
     public static class Application
     {
@@ -125,19 +119,16 @@ namespace UnityEngine
             set { data = value; PlayerPrefs.Reload(); }
         }
         static string Dir(string sub) { var d = Path.Combine(dataFolder, sub); Directory.CreateDirectory(d); return d; }
-        public static string persistentDataPath => Dir("files");
         public static string temporaryCachePath => Dir("cache");
         public static string streamingAssetsPath => Dir("assets");
         public static SystemLanguage systemLanguage = SystemLanguage.English;
         public static NetworkReachability internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
         public static bool isPlaying = true;
-        public static RuntimePlatform platform = RuntimePlatform.Android;
         public static bool microphoneAllowed = true;
         public static string lastOpenedURL;
 
         public static bool HasUserAuthorization(UserAuthorization mode) => mode != UserAuthorization.Microphone || microphoneAllowed;
         public static void OpenURL(string url) { lastOpenedURL = url; Debug.Log("OpenURL: " + url); }
-        public static void Quit() => PlayerPrefs.Save();
     }
 
     /// <summary>Kept in a file (prefs.txt) in the data folder; Save writes it.</summary>

@@ -9,14 +9,12 @@ namespace UnityEngine
 {
     public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
     public enum FilterMode { Point, Bilinear, Trilinear }
-    public enum TextureWrapMode { Repeat, Clamp }
 
     public class Texture : Object
     {
         public virtual int width { get; protected set; }
         public virtual int height { get; protected set; }
         public FilterMode filterMode = FilterMode.Bilinear;
-        public TextureWrapMode wrapMode;
         internal Color32[] pixels = new Color32[0];
 
         internal Color32 Sample(float u, float v)
@@ -55,7 +53,6 @@ namespace UnityEngine
         }
 
         public Color GetPixel(int x, int y) => pixels[Mathf.Clamp(x, 0, width - 1) + Mathf.Clamp(y, 0, height - 1) * width];
-        public void SetPixel(int x, int y, Color c) { if (x >= 0 && y >= 0 && x < width && y < height) pixels[x + y * width] = c; }
         public Color[] GetPixels(int miplevel = 0) => GetPixels(0, 0, width, height);
         public Color[] GetPixels(int x, int y, int w, int h, int miplevel = 0)
         {
@@ -158,10 +155,9 @@ namespace UnityEngine
     public class RenderTexture : Texture
     {
         public static RenderTexture active;
-        public int depth;
         public RenderTexture(int width, int height, int depth)
         {
-            this.width = width; this.height = height; this.depth = depth;
+            this.width = width; this.height = height;
             pixels = new Color32[width * height];
         }
         internal void Fill(Color c)
@@ -216,18 +212,13 @@ namespace UnityEngine
         }
     }
 
-    public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
-
     public class Camera : Behaviour
     {
         public static Camera current;
         public RenderTexture targetTexture;
         public Color backgroundColor = new Color(0.19f, 0.3f, 0.47f, 0f);
-        public CameraClearFlags clearFlags = CameraClearFlags.SolidColor;
-        public bool orthographic = true;
         public float orthographicSize = 5f;
         public int cullingMask = -1;
-        public float depth;
         public int renders;
 
         public static Camera main
@@ -268,8 +259,6 @@ namespace UnityEngine
     {
         public static Vector2 WorldToScreenPoint(Camera cam, Vector3 worldPoint) => cam == null ? (Vector2)worldPoint : (Vector2)cam.WorldToScreenPoint(worldPoint);
     }
-
-    public class Shader : Object { }
 
     public class Material : Object
     {
