@@ -49,7 +49,13 @@ public static class Host
             case "wait": Engine.Run(Number(arg)); return;
             case "click": Click(arg, words.Length > 2 ? string.Join(" ", words.Skip(2)) : null); break;
             case "open": case "close": FindObject(arg).SetActive(words[0] == "open"); break;
-            case "touch": Input.SetTouches(Enumerable.Range(0, (words.Length - 1) / 2).Select(i => new Vector2(Number(words[1 + 2 * i]), Number(words[2 + 2 * i]))).ToArray()); break;
+            case "touch":
+                var points = Enumerable.Range(0, (words.Length - 1) / 2).Select(i => new Vector2(Number(words[1 + 2 * i]), Number(words[2 + 2 * i]))).ToArray();
+                // Fingers that are down and move end no frame: the next command's frame sees the move.
+                bool moving = Input.touchCount == points.Length && Input.touches.All(t => t.phase != TouchPhase.Ended);
+                Input.SetTouches(points);
+                if (moving) return;
+                break;
             case "release": Input.Release(); break;
             case "tap":
                 Input.SetTouches(new Vector2(Number(words[1]), Number(words[2])));
@@ -65,6 +71,8 @@ public static class Host
             case "voice": VoiceRepeater.Hear(VoiceRepeater.LoadWav(File.ReadAllBytes(arg))); break;
             case "print": Console.WriteLine(arg + " = " + Format(Member(arg, out var target).GetValue(target))); return;
             case "set":
+                if (!new[] { "UnityEngine", "UnityEngine.UI", "UnityEngine.SceneManagement" }.Contains(FindType(arg.Split('.')[0]).Namespace))
+                    throw new ArgumentException("set gives the device's values (the engine's) only, not the app's own state: " + arg);
                 var member = Member(arg, out var owner);
                 member.SetValue(owner, Convert(words[2], member.Type));
                 return;
@@ -89,13 +97,14 @@ public static class Host
     /// <summary>The active, enabled component of that type, as a button's target.</summary>
     static Component Active(Type type) => UnityEngine.Object.FindObjectOfType(type) as Component ?? throw new ArgumentException("no active " + type.Name);
 
-    /// <summary>A button press: the method (public or private) of the active component, with its argument.</summary>
+    /// <summary>A button press: the void method (public or private) of the active component, with its argument.</summary>
     static void Click(string target, string arg)
     {
         var parts = target.Split('.');
         var type = FindType(parts[0]);
-        var method = type.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
-            .First(m => m.Name == parts[1] && m.GetParameters().Length == (arg == null ? 0 : 1) || m.Name == parts[1] && m.GetParameters().All(p => p.HasDefaultValue));
+        var named = type.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Where(m => m.Name == parts[1]).ToArray();
+        var method = named.Where(m => m.ReturnType == typeof(void)).FirstOrDefault(m => m.GetParameters().Length == (arg == null ? 0 : 1) || m.GetParameters().All(p => p.HasDefaultValue))
+            ?? throw new ArgumentException(named.Any(m => m.ReturnType != typeof(void)) ? "a button calls only methods that return nothing (void): " + target : "no method " + target);
         var ps = method.GetParameters();
         object[] args = ps.Select(p => arg == null ? p.DefaultValue : Convert(arg, p.ParameterType)).ToArray();
         method.Invoke(Active(type), args);

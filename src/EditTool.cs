@@ -493,7 +493,9 @@ public class EditTool : MonoBehaviour
         SwapFaces.firstTimeAdd = true;
         MenuControl.isTwoImages = false;
         secondTexture = null;
-        selectedTexture = null;
+        // In share mode selectedTexture is the swapped picture: the swap scene shows it again.
+        if (!IsShare)
+            selectedTexture = null;
         PhotoSelector.NeedImageLoader = !IsShare;
         if (IsShare)
         {

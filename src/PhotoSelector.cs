@@ -79,7 +79,14 @@ public class PhotoSelector : MonoBehaviour
 		{
 			needShowResult = false;
 			// SwapFaces.Instance is set in its Start, which may come after this one.
-			FindObjectOfType<SwapFaces>().saveB.SetActive(true);
+			SwapFaces swap = FindObjectOfType<SwapFaces>();
+			swap.saveB.SetActive(true);
+			// The swapped picture that was cropped and shared, kept by EditTool across the load.
+			Texture2D swapped = EditTool.selectedTexture;
+			EditTool.selectedTexture = null;
+			swap._swappedSprite = Sprite.Create(swapped, new UnityEngine.Rect(0, 0, swapped.width, swapped.height), Vector2.one / 0.5f);
+			swap.SetSprite();
+			swap.newImage.rectTransform.sizeDelta = new Vector2(swapped.width * 870f / swapped.height, 870);
 		}
 	}
 

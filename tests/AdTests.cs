@@ -21,9 +21,11 @@ public class AdTests : AppTest
         Run("scene Splash", "wait 0.1");
         Assert.Single(Engine.Objects(), g => g.GetComponent<ShowAdmob>() != null);
         Assert.True(Banner.IsVisible);
-        Run("set ShowAdmob.hide true", "wait 0.1");
+        ShowAdmob.hide = true;
+        Run("wait 0.1");
         Assert.False(Banner.IsVisible);
-        Run("set ShowAdmob.hide false", "wait 0.1");
+        ShowAdmob.hide = false;
+        Run("wait 0.1");
         Assert.True(Banner.IsVisible);
         Banner.FailLoad();
         Assert.Equal(1, Banner.refreshes);
@@ -62,7 +64,8 @@ public class AdTests : AppTest
         for (int i = 1; i <= 3; i++)
         {
             Assert.False(popup.activeSelf);
-            Run("set ShowAdmob.hide true", "click ShowAdmob.ShowInterstitialAd", "wait 0.5");
+            ShowAdmob.hide = true;
+            Run("click ShowAdmob.ShowInterstitialAd", "wait 0.5");
             Assert.Equal(i, GoogleMobileAd.interstitialsShown);
         }
         Assert.True(popup.activeSelf);

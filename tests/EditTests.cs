@@ -66,11 +66,9 @@ public class EditTests : AppTest
         Colours(t, (100, 200, Red), (300, 200, Blue), (100, 20, Blue));
         Assert.False(Obj("maskRect").activeSelf);
 
-        // Pinched down to its least (300 units), then moved into the top-left corner. A finger's
-        // move lasts one frame, and each host command ends one: the pinch is set in the click's frame.
-        Open(Wide, "EditingScene", "click EditTool.ActivateEditElements", "touch 40 960 1040 960");
-        Input.SetTouches(new Vector2(490, 960), new Vector2(590, 960));
-        Run("click EditTool.MoveOrScale maskRect");
+        // Pinched down to its least (300 units), then moved into the top-left corner. The fingers'
+        // move ends no frame, so the click's frame sees it.
+        Open(Wide, "EditingScene", "click EditTool.ActivateEditElements", "touch 40 960 1040 960", "touch 490 960 590 960", "click EditTool.MoveOrScale maskRect");
         Assert.Equal(new Vector2(300, 300), Obj("maskRect").GetComponent<RectTransform>().sizeDelta);
         Run(Times(60, "click EditTool.MoveOrScale maskRect").Prepend("touch 0 1920").Append("release").Append("click EditTool.CutImage").ToArray());
         t = Edited;
@@ -123,7 +121,8 @@ public class EditTests : AppTest
     [Fact]
     public void BackClearsThePhotos()
     {
-        Open(Wide, "EditingScene", "set MenuControl.isTwoImages true", "click EditTool.BackToMenu", "wait 1");
+        Run("wait 3", "click SplashPage.LoadNext", "wait 2", "click MenuControl.SelectTwoImages");
+        Open(Wide, "EditingScene", "click EditTool.BackToMenu", "wait 1");
         Assert.Equal("2DFaceSwapper", SceneManager.GetActiveScene().name);
         Assert.Null(EditTool.selectedTexture);
         Assert.False(MenuControl.isTwoImages);

@@ -43,9 +43,10 @@ public class ShareTests : AppTest
     }
 
     [Fact]
-    public void CropAndShareSavesTheCroppedPictureAndComesBack()
+    public void CropAndShareSavesTheCroppedPictureAndComesBackWithTheResult()
     {
-        Find<SwapFaces>()._swappedSprite = Sprite.Create(Picture(600, 400, Blue), new UnityEngine.Rect(0, 0, 600, 400), Vector2.one / 2);
+        var swapped = Picture(600, 400, Blue);
+        Find<SwapFaces>()._swappedSprite = Sprite.Create(swapped, new UnityEngine.Rect(0, 0, 600, 400), Vector2.one / 2);
         Run("open SaveButton", "click ShareMenu.CropAndShare btn_save", "wait 1");
         Assert.True(EditTool.IsShare);
         Run("click EditTool.EndEdit", "wait 1");
@@ -53,6 +54,13 @@ public class ShareTests : AppTest
         Assert.Equal(saved, com.crispy.videoencoder.VideoEncoder.LastGalleryUpdate);
         Assert.True(Obj("SavePopup").activeSelf);
         Assert.False(EditTool.IsShare);
+        var swap = Find<SwapFaces>();
+        Assert.Same(swapped, swap._swappedSprite.texture);
+        Assert.Same(swap._swappedSprite, swap.newImage.sprite);
+        Assert.True(swap.saveB.activeSelf);
+        Run("click ShareMenu.CropAndShare btn_more", "wait 1", "click EditTool.EndEdit", "wait 1");
+        Assert.Single(Directory.GetFiles(Path.Combine(data, "outbox"), "*.png"));
+        Assert.Same(swapped, Find<SwapFaces>()._swappedSprite.texture);
     }
 
     [Fact]

@@ -28,6 +28,16 @@ public class ShopTests : AppTest
     }
 
     [Fact]
+    public void TheHostGivesNoCoinsNorAdRemoval()
+    {
+        Run("wait 3", "click SplashPage.LoadNext", "wait 2");
+        foreach (var line in new[] { "set ShopManager.lols 5000", "click ShopManager.ModLols 5000", "set ShowAdmob.hide True" })
+            Assert.Throws<System.ArgumentException>(() => Host.Execute(line));
+        Run("wait 0.1");
+        Assert.Equal((50, true), (ShopManager.Instance.lols, ShowAdmob.showad));
+    }
+
+    [Fact]
     public void OpenShopShowsStorePricesElseDefaults()
     {
         Store.SetProductDetails(GooglePaymentManager.LOLS_50, "0.99 EUR");

@@ -24,7 +24,7 @@ public class UtilityTests : AppTest
         Run("wait 1");
         Assert.Equal("P--R.", string.Concat(new[] { "touch 540 960", frame, "release", frame, frame }.Select(State)));
 
-        Run("touch 500 960 580 960", "touch 400 960 680 960");
+        Run("touch 500 960 580 960", "touch 400 960 680 960", frame);
         Assert.Equal(-200f / 1080 * 50, Control.zoom, 3);
         Assert.True(Control.zoom_mode);
         Run("release", frame, "set Input.scrollWheel 0.1", frame);
