@@ -148,7 +148,7 @@ public class AnimController : MonoBehaviour {
     protected void StopGlass()
     {
         isGlass = false;
-        StonePhotoShatter.gameObject.SetActive(true);
+        StonePhotoShatter.gameObject.SetActive(false);
         GlassAnimator.StopPlayback();
         GlassAnimator.Rebind();
         GlassAnimator.gameObject.SetActive(false);

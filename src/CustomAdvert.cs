@@ -69,17 +69,25 @@ public class CustomAdvert : MonoBehaviour
 				adurl = string.Empty;
 				adlink = string.Empty;
 
-				var dict = Json.Deserialize(p_ad.outputText) as Dictionary<string, object>;
-
-				if(dict["status"].Equals("OK"))
+				// An answer without the expected fields leaves adurl or adlink empty, so it is
+				// retried below.
+				try
 				{
-					var dataarr = dict["data"] as List<object>;
-					var adObj = dataarr[0] as Dictionary<string, object>;
-					if(SystemInfo.systemMemorySize < 600)
-						adurl = adObj["little_image_url"].ToString();
-					else
-						adurl = adObj["image_url"].ToString();
-					adlink = adObj["link_url"].ToString();
+					var dict = Json.Deserialize(p_ad.outputText) as Dictionary<string, object>;
+
+					if(dict["status"].Equals("OK"))
+					{
+						var dataarr = dict["data"] as List<object>;
+						var adObj = dataarr[0] as Dictionary<string, object>;
+						if(SystemInfo.systemMemorySize < 600)
+							adurl = adObj["little_image_url"].ToString();
+						else
+							adurl = adObj["image_url"].ToString();
+						adlink = adObj["link_url"].ToString();
+					}
+				}
+				catch(System.Exception)
+				{
 				}
 
 				if(adurl == string.Empty || adlink == string.Empty)

@@ -37,9 +37,12 @@ public class DlibLoader : MonoBehaviour {
 			isException = true;
 		}	
 		if (isException) {
-			// A failed first load is retried once. An exception on the retry ends the coroutine
-			// before the loading object is hidden.
-			faceLandmarkDetector = new DlibFaceLandmarkDetector.FaceLandmarkDetector (path);	
+			// A failed first load is retried once. A failed retry leaves no detector, and the
+			// loading object is still hidden.
+			try{
+				faceLandmarkDetector = new DlibFaceLandmarkDetector.FaceLandmarkDetector (path);	
+			}catch(Exception){
+			}
 		}
 		if (null != splash) {
 			splash.LoadingGameObject.SetActive (false);

@@ -40,9 +40,8 @@ public class Downloader : MonoBehaviour {
 					Texture2D t = new Texture2D (1, 1, TextureFormat.ARGB32, false, true);
 					t.LoadImage (System.IO.File.ReadAllBytes (f_path));
 					p.outputTexture = t;
-					// The pivot here is (0.25, 0.25), while freshly downloaded sprites use (0.5,
-					// 0.5).
-					p.outputSprite = Sprite.Create (t, new Rect (0.0f, 0.0f, t.width, t.height), new Vector2 (0.5f, 0.5f) / 2.0f);
+					// Centred, as freshly downloaded sprites are.
+					p.outputSprite = Sprite.Create (t, new Rect (0.0f, 0.0f, t.width, t.height), new Vector2 (0.5f, 0.5f));
 				}
 				break;
 			case ".jpg":
@@ -50,7 +49,7 @@ public class Downloader : MonoBehaviour {
 					Texture2D t = new Texture2D (1, 1, TextureFormat.RGB24, false, true);
 					t.LoadImage (System.IO.File.ReadAllBytes (f_path));
 					p.outputTexture = t;
-					p.outputSprite = Sprite.Create (t, new Rect (0.0f, 0.0f, t.width, t.height), new Vector2 (0.5f, 0.5f) / 2.0f);
+					p.outputSprite = Sprite.Create (t, new Rect (0.0f, 0.0f, t.width, t.height), new Vector2 (0.5f, 0.5f));
 
 				}
 				break;
@@ -61,12 +60,15 @@ public class Downloader : MonoBehaviour {
 			yield return www;
 			if (www.error == null) {
 				// WWW gives an 8-pixel-wide placeholder texture for data that is not an image, so
-				// that case is treated as text.
-				if (www.texture != null && www.texture.width != 8) {
+				// that case is treated as text. Each read of www.texture makes a new texture, so it
+				// is read once, and the placeholder is released.
+				Texture2D tex = www.texture;
+				if (tex != null && tex.width != 8) {
 					SaveTextureToFile (www.bytes, file_name);
-					p.outputSprite = Sprite.Create (www.texture, new Rect (0.0f, 0.0f, www.texture.width, www.texture.height), new Vector2 (0.5f, 0.5f));
-					p.outputTexture = www.texture;
+					p.outputSprite = Sprite.Create (tex, new Rect (0.0f, 0.0f, tex.width, tex.height), new Vector2 (0.5f, 0.5f));
+					p.outputTexture = tex;
 				} else if (www.text != null) {
+					Destroy (tex);
 					System.IO.File.WriteAllText (f_path, www.text);
 					p.outputText = www.text;
 				}
@@ -84,10 +86,12 @@ public class Downloader : MonoBehaviour {
 		WWW www = new WWW (url);
 		yield return www;
 		if (www.error == null) {
-			if (www.texture != null && www.texture.width != 8) {
-				p.outputSprite = Sprite.Create (www.texture, new Rect (0.0f, 0.0f, www.texture.width, www.texture.height), new Vector2 (0.5f, 0.5f));
-				p.outputTexture = www.texture;
+			Texture2D tex = www.texture;
+			if (tex != null && tex.width != 8) {
+				p.outputSprite = Sprite.Create (tex, new Rect (0.0f, 0.0f, tex.width, tex.height), new Vector2 (0.5f, 0.5f));
+				p.outputTexture = tex;
 			} else if (www.text != null) {
+				Destroy (tex);
 				p.outputText = www.text;
 			}
 		} else {

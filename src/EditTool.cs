@@ -56,11 +56,12 @@ public class EditTool : MonoBehaviour
         if (!IsShare)
         {
             // Photos larger than 800x600 are downscaled with their aspect kept before any editing.
-            // For 1600x900 the width wins, giving 800 by 800*900/1600 = 450. The multiply comes
-            // before the integer divide so the result is not truncated to zero.
+            // For 1600x900 (wider than 4:3) the width wins, giving 800 by 800*900/1600 = 450; for
+            // 1000x900 the height wins, giving 666 by 600. The multiply comes before the integer
+            // divide so the result is not truncated to zero.
             if (selectedTexture.width > 800 || selectedTexture.height > 600)
             {
-                if (selectedTexture.width > selectedTexture.height)
+                if (selectedTexture.width * 3 > selectedTexture.height * 4)
                 {
                     TextureScaler.scale(selectedTexture, 800, 800 * selectedTexture.height / selectedTexture.width, FilterMode.Trilinear);
                 }
@@ -182,6 +183,8 @@ public class EditTool : MonoBehaviour
         // Rotation always replaces the sprite with a new texture. _editTexture is then updated so
         // a later CutImage reads from the rotated pixels.
         Texture2D tex = RotateTexture(rotImage.sprite.texture, _rotateDirection);
+        // The replaced picture is released; the opened photo stays for CancelAllChanges.
+        if (rotImage.sprite.texture != selectedTexture) Destroy(rotImage.sprite.texture);
 
         rotImage.sprite = Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), Vector2.one / 2);
 

@@ -148,6 +148,8 @@ public class EditToolForShare : MonoBehaviour
 		}
 		loadingText.SetActive(true);
 		Texture2D texture2D = RotateTexture(rotImage.sprite.texture, _rotateDirection);
+		// The replaced picture is released; the opened photo stays for CancelAllChanges.
+		if (rotImage.sprite.texture != selectedTexture) Destroy(rotImage.sprite.texture);
 		rotImage.sprite = Sprite.Create(texture2D, new Rect(0f, 0f, texture2D.width, texture2D.height), Vector2.one / 2f);
 		// Rotation swaps width and height, so the fit coefficient has to be recomputed from the
 		// new texture.

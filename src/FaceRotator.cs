@@ -25,12 +25,10 @@ public class FaceRotator : MonoBehaviour
 
 	private void Update()
 	{
-		// Each frame steps radius units in the current angle's direction, so the circle's size
-		// depends on the frame rate. Clear resets only the angle, not the position.
+		// The face circles its start position, newPos, at radius, whatever the frame rate; Clear
+		// restarts the angle.
 		timeCounter += Time.deltaTime * 4f;
-		newPos.x += Mathf.Cos(timeCounter) * radius;
-		newPos.y += Mathf.Sin(timeCounter) * radius;
-		cachedTransform.position = newPos;
+		cachedTransform.position = newPos + new Vector3(Mathf.Cos(timeCounter) * radius, Mathf.Sin(timeCounter) * radius, 0f);
 	}
 
 	public void Clear()

@@ -98,6 +98,8 @@ public class MenuDailyBonus : MonoBehaviour {
 				// "_"[0] is the char '_'. int.Parse throws if the amount part is not numeric.
 				string[] s = prizes_to_give[prev_idx].Split("_"[0]);
 				int prize_amt = int.Parse (s[0]);
+				// The app keeps one currency, lols: coins and gems are both paid in it.
+				ShopManager.Instance.ModLols (prize_amt);
 				reward.gameObject.SetActive (true);
 
 

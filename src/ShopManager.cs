@@ -47,8 +47,9 @@ public class ShopManager : MonoBehaviour
 
     public static void StaticModLols(int i)
     {
-        // Bypasses the instance. Instance.lols and the label are not updated, and nothing is saved
-        // explicitly.
+        // Works without the instance too; nothing is saved explicitly. The instance, where there
+        // is one, takes the new count, so its next ModLols builds on it.
         PlayerPrefs.SetInt("lols", PlayerPrefs.GetInt("lols", 50) + i);
+        if (Instance != null) { Instance.lols = PlayerPrefs.GetInt("lols"); Instance.SetupLolsLabel(); }
     }
 }

@@ -62,6 +62,9 @@ public class ShowAdmob : MonoBehaviour {
     private static int admobCount;
     void Start()
     {
+        // A copy that Awake destroys still starts in its first frame; only the kept one sets up ads.
+        if (Instance != this)
+            return;
         // With ad removal bought, no banner or interstitial is created, so _banner stays null.
         if (PlayerPrefs.GetInt(GooglePaymentManager.DEL_ADS) > 0)
         {

@@ -149,11 +149,14 @@ public class SwapFaces : MonoBehaviour
 		yield return new WaitForSeconds (1f);
 		frontalFaceParam = new FrontalFaceParam ();
 		// Every swap starts from editedTexture, so repeated shuffles never build on an earlier
-		// result.
+		// result; the earlier swap's Mat is released.
+		if (rgbaMat != null)
+			rgbaMat.Dispose ();
 		rgbaMat = new Mat (editedTexture.height, editedTexture.width, CvType.CV_8UC4);
 		Utils.texture2DToMat (editedTexture, rgbaMat);
 		detectResult = new List<OpenCVForUnity.Rect> ();
-		// Create and start swap faces
+		// Create and start swap faces; the flag is cleared first, so the loop waits for this thread.
+		_showNewImage = false;
 		Thread thread = new Thread(new ThreadStart(SwapB));
         thread.Priority = System.Threading.ThreadPriority.Lowest;
         thread.Start();
@@ -195,15 +198,16 @@ public class SwapFaces : MonoBehaviour
 		//detect landmark points
 		landmarkPoints = new List<List<Vector2>> ();
 
-		foreach (var rect in detectResult) {
+		foreach (var rect in detectResult.ToArray ()) {
 			//detect face points
 			UnityEngine.Rect openCVRectAngle = new UnityEngine.Rect ((float)rect.x, (float)rect.y, (float)rect.width, (float)rect.height);
 
 			List<Vector2> points = faceLandmarkDetector.DetectLandmark (openCVRectAngle);
-			// A face with no landmarks is dropped, so landmarkPoints can end up shorter than
-			// detectResult.
+			// A face with no landmarks is dropped from both lists, so they keep the same order.
 			if (points.Count > 0) {
 				landmarkPoints.Add (points);
+			} else {
+				detectResult.Remove (rect);
 			}
 		}
 
@@ -211,8 +215,7 @@ public class SwapFaces : MonoBehaviour
 		if (isFilteringNonFrontalFaces) {
 			for (int i = 0; i < landmarkPoints.Count; i++) {
 				if (frontalFaceParam.getFrontalFaceRate (landmarkPoints [i]) < frontalFaceRateLowerLimit) {
-					// The index i is shared by both lists, so this relies on both having kept the
-					// same order.
+					// The index i is shared by both lists, which keep the same order.
 					detectResult.RemoveAt (i);
 					landmarkPoints.RemoveAt (i);
 					i--;
@@ -247,6 +250,8 @@ public class SwapFaces : MonoBehaviour
 		_facesDetected = landmarkPoints.Count;
 
 		if (isShowingFaceRects) {
+			// UnityEngine.Random may be called only on the main thread; this runs on the worker.
+			System.Random random = new System.Random ();
 			int sourceNumber = 0;
 			int destinationNumber = 0;
 			for (int i = 0; i < faceIds.Length - 1; i = i + 2) {
@@ -255,7 +260,7 @@ public class SwapFaces : MonoBehaviour
 				destinationNumber = faceIds [i + 1];
 				UnityEngine.Rect sourceOpenCVRectAngle = new UnityEngine.Rect ((float)detectResult [sourceNumber].x, (float)detectResult [sourceNumber].y, (float)detectResult [sourceNumber].width, (float)detectResult [sourceNumber].height);
 				UnityEngine.Rect destinationOpenCVRectAngle = new UnityEngine.Rect ((float)detectResult [destinationNumber].x, (float)detectResult [destinationNumber].y, (float)detectResult [destinationNumber].width, (float)detectResult [destinationNumber].height);
-				Scalar randomColor = new Scalar ((double)UnityEngine.Random.Range (0, 256), (double)UnityEngine.Random.Range (0, 256), (double)UnityEngine.Random.Range (0, 256), 255);
+				Scalar randomColor = new Scalar ((double)random.Next (0, 256), (double)random.Next (0, 256), (double)random.Next (0, 256), 255);
 				OpenCVForUnityUtils.DrawFaceRect (rgbaMat, sourceOpenCVRectAngle, randomColor, 2);
 				OpenCVForUnityUtils.DrawFaceRect (rgbaMat, destinationOpenCVRectAngle, randomColor, 2);
 			}
@@ -281,6 +286,9 @@ public class SwapFaces : MonoBehaviour
 	{
 		Texture2D texture = new Texture2D (rgbaMat.cols (), rgbaMat.rows ());
 		Utils.matToTexture2D (rgbaMat, texture);
+		// The earlier swapped picture of this scene is replaced, so its texture is released.
+		if (_swappedSprite != null)
+			Destroy (_swappedSprite.texture);
 		// The height is fixed at 870 canvas units and the width follows the aspect ratio, e.g.
 		// 1200×900 gives 1160×870.
 		newImage.sprite = Sprite.Create (texture, new UnityEngine.Rect (0, 0, texture.width, texture.height), Vector2.one / 0.5f);

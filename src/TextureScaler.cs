@@ -6,11 +6,13 @@ public class TextureScaler
 	{
 		Rect obj = new Rect(0f, 0f, width, height);
 		// _gpu_scale leaves its render texture as the active target. ReadPixels right after it
-		// reads the scaled image, so nothing may render in between.
+		// reads the scaled image, so nothing may render in between; then it is released.
 		_gpu_scale(src, width, height, mode);
 		Texture2D texture2D = new Texture2D(width, height, TextureFormat.ARGB32, true);
 		texture2D.Resize(width, height);
 		texture2D.ReadPixels(obj, 0, 0, true);
+		Object.Destroy(RenderTexture.active);
+		RenderTexture.active = null;
 		return texture2D;
 	}
 
@@ -20,6 +22,8 @@ public class TextureScaler
 		_gpu_scale(tex, width, height, mode);
 		tex.Resize(width, height);
 		tex.ReadPixels(obj, 0, 0, true);
+		Object.Destroy(RenderTexture.active);
+		RenderTexture.active = null;
 		tex.Apply(true);
 	}
 

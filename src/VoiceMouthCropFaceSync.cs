@@ -102,6 +102,8 @@ public class VoiceMouthCropFaceSync : MonoBehaviour
 
 	void OnDisable()
 	{
+		// Before Init, or without microphone permission, nothing listens and audioSrc is unset.
+		if (!init) return;
 		repeater.StopTalking();
 		audioSrc.Stop();
 	}

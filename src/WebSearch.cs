@@ -81,7 +81,8 @@ public class WebSearch : MonoBehaviour
     public void SaveWordSearch()
     {
         ClearWebSearchData();
-        _keyword = inputText.text;
+        // Escaped, so an ampersand, a hash or a letter outside ASCII stays part of the key.
+        _keyword = System.Uri.EscapeDataString(inputText.text);
         while (_keyword.Contains(" "))
             _keyword = _keyword.Replace(" ", "+");
         StartCoroutine(GetImagesFromWeb());
@@ -116,18 +117,23 @@ public class WebSearch : MonoBehaviour
 
 		yield return www;
 
-		// Parse JSon
-        _jsonObj = JsonUtility.FromJson<JsonObj>(www.text);
+		// Parse JSon; a failed request finds nothing.
+        _jsonObj = www.error == null ? JsonUtility.FromJson<JsonObj>(www.text) : null;
 
 
-        for (int i = 0; i < _jsonObj.searchResultList.Count; i++)
-            LinksOfTheImages.Add(_urlThumb + _jsonObj.searchResultList[i].imgurl);
+        if (_jsonObj != null && _jsonObj.searchResultList != null)
+            for (int i = 0; i < _jsonObj.searchResultList.Count; i++)
+                LinksOfTheImages.Add(_urlThumb + _jsonObj.searchResultList[i].imgurl);
 
 
 
 
-		if (7 > LinksOfTheImages.Count)
+		// Fewer than seven pictures still fill part of the page; none ends the wait.
+		if (0 == LinksOfTheImages.Count)
+		{
+			WaitTextGameObject.SetActive(false);
 			yield break;
+		}
 
 		StartCoroutine(Load7Images(true));
     }
@@ -164,7 +170,8 @@ public class WebSearch : MonoBehaviour
         {
             if (_linkCount == LinksOfTheImages.Count)
             {
-                previousB.SetActive(true);
+                // A previous page is there only when this page did not start at the first picture.
+                previousB.SetActive(_linkCount > i);
                 nextB.SetActive(false);
                 _tempCount = _linkCount - i + WebImages.Count;
                 WaitTextGameObject.SetActive(false);
@@ -193,7 +200,7 @@ public class WebSearch : MonoBehaviour
                 progressBar.enabled = false;
                 progressBar.fillAmount = 0;
                 Texture2D tex = imageRequest.texture;
-                WebImages[i].sprite = Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), Vector2.one / 0.5f);
+                WebImages[i].sprite = Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), Vector2.one / 2);
                 WebImages[i].name = "img" + _linkCount;
                 if (casheImages && SavedSprites.Count <= _linkCount)
                     SavedSprites.Add(WebImages[i].sprite);
@@ -201,6 +208,9 @@ public class WebSearch : MonoBehaviour
             WebImages[i].enabled = true;
         }
         WaitTextGameObject.SetActive(false);
+        // A full page offers the next one while pictures are left, and the previous one after the first.
+        nextB.SetActive(_linkCount < LinksOfTheImages.Count);
+        previousB.SetActive(_linkCount > WebImages.Count);
 
         if (_linkCount > WebImages.Count)
             _tempCount = _linkCount;
@@ -228,7 +238,8 @@ public class WebSearch : MonoBehaviour
         PhotoSelector.Instance.ProgressGameObject.SetActive(true);
 
         selectedImage.SetActive(true);
-        AccertButton.SetActive(true);
+        // Accept waits for the picture, so it never takes an earlier or empty preview.
+        AccertButton.SetActive(false);
         while (!imageRequest.isDone)
         {
             yield return 0;
@@ -236,7 +247,7 @@ public class WebSearch : MonoBehaviour
 
         PhotoSelector.Instance.ProgressGameObject.SetActive(false);
         Texture2D tex = imageRequest.texture;
-        Sprite imgSprite = Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), Vector2.one / 0.5f);
+        Sprite imgSprite = Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), Vector2.one / 2);
 
         ImagePreview.sprite = imgSprite;
 
@@ -271,6 +282,7 @@ public class WebSearch : MonoBehaviour
         if (selectedImage.activeInHierarchy)
         {
             StopCoroutine(LoadHighQualityImage);
+            PhotoSelector.Instance.ProgressGameObject.SetActive(false);
             selectedImage.GetComponentsInChildren<Image>()[1].sprite = null;
             selectedImage.GetComponentsInChildren<Button>(true)[0].gameObject.SetActive(false);
             selectedImage.SetActive(false);

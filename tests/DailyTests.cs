@@ -58,6 +58,7 @@ public class DailyTests : AppTest
         Assert.Equal(DateTime.Now.Date, DateTime.Parse(PlayerPrefs.GetString("daily_prize_dt")).Date);
         Assert.True(b.reward.activeSelf && PhotoSelector.Instance.rewardPopup.activeSelf);
         Assert.Equal(("+1000", false), (b.prize_texts[2].text, b.get_prize_button.activeSelf));
+        Assert.Equal(51, ShopManager.Instance.lols);
 
         Run("close DailyBonus", "open DailyBonus");
         Assert.False(b.get_prize_button.activeSelf);

@@ -27,6 +27,8 @@ public class OnlineTests : AppTest, IDisposable
         Run("wait 3", "click SplashPage.LoadNext", "wait 2");
     }
 
+    static int[] Widths(WebSearch web) => web.WebImages.Select(i => i.enabled ? i.sprite.texture.width : 0).ToArray();
+
     static int EditorWidth() => Obj("editImage").GetComponent<UnityEngine.UI.Image>().sprite.texture.width;
 
     [Fact]
@@ -35,14 +37,25 @@ public class OnlineTests : AppTest, IDisposable
         Open("cat", 9);
         Run("set InputField.text cat", "click WebSearch.SaveWordSearch", "wait 2");
         var web = Find<WebSearch>();
-        Assert.Equal(Enumerable.Range(120, 7), web.WebImages.Select(i => i.enabled ? i.sprite.texture.width : 0));
+        Assert.Equal(Enumerable.Range(120, 7), Widths(web));
+        Assert.True(web.nextB.activeSelf && !web.previousB.activeSelf);
         Run("click WebSearch.LoadImagesB true", "wait 2");
-        Assert.Equal(new[] { 127, 128, 0, 0, 0, 0, 0 }, web.WebImages.Select(i => i.enabled ? i.sprite.texture.width : 0));
-        Assert.True(web.previousB.activeSelf);
+        Assert.Equal(new[] { 127, 128, 0, 0, 0, 0, 0 }, Widths(web));
+        Assert.True(web.previousB.activeSelf && !web.nextB.activeSelf);
         Run("click WebSearch.LoadImagesB false", "wait 2", "click WebSearch.SelectImage 5", "wait 1", "click WebSearch.CancelImage");
         Assert.False(web.selectedImage.activeSelf || web.AccertButton.activeSelf);
-        Run("click WebSearch.SelectImage 2", "wait 1");
+        web.SelectImage(2);
+        Assert.True(!web.AccertButton.activeSelf || web.ImagePreview.sprite != null); // no accepting before the picture is in
+        Run("wait 1");
         Assert.Equal(122, web.ImagePreview.sprite.texture.width);
+
+        // Fewer than seven found fill part of the page; a failed search ends the wait too.
+        Run("set InputField.text cat1", "click WebSearch.SaveWordSearch", "wait 1");
+        Assert.Equal(new[] { 121, 0, 0, 0, 0, 0, 0 }, Widths(web));
+        Assert.False(web.WaitTextGameObject.activeSelf || web.nextB.activeSelf || web.previousB.activeSelf);
+        server.Dispose();
+        Run("click WebSearch.SaveWordSearch", "wait 1");
+        Assert.False(web.WaitTextGameObject.activeSelf);
         Run("click WebSearch.AcceptImage ImagePreview", "wait 1");
         Assert.Equal(48, PlayerPrefs.GetInt("lols"));
         Assert.Equal(122, EditorWidth());
@@ -68,7 +81,9 @@ public class OnlineTests : AppTest, IDisposable
         Run("wait 3", "click SplashPage.LoadNext", "wait 1");
         var ad = Find<CustomAdvert>();
         Assert.True(ad.connection_failed);
-        Serve("ad", 1);
+        Serve("ad", 0); // an answer with no advert in it is retried too
+        Run("wait 4");
+        Save(Picture(120, 90, Blue), "web/ad0.png");
         Run("wait 4");
         Assert.True(ad.ad_ready);
         Assert.Equal(120, ad.ad_spr.texture.width);

@@ -72,6 +72,8 @@ public class StartTests : AppTest
         Assert.Equal(20, PlayerPrefs.GetInt("lols", 0));
         ShopManager.StaticModLols(5);
         Assert.Equal(25, PlayerPrefs.GetInt("lols", 0));
-        Assert.Equal((20, "20"), (shop.lols, Obj("LolsText").GetComponent<Text>().text));
+        Assert.Equal((25, "25"), (shop.lols, Obj("LolsText").GetComponent<Text>().text));
+        shop.ModLols(1);
+        Assert.Equal(26, PlayerPrefs.GetInt("lols", 0));
     }
 }

@@ -72,7 +72,9 @@ public class SwapTests : SwapFlow
         Assert.True(Obj("OneFaceDetection").activeSelf && !Obj("NoFaceDetection").activeSelf);
         Assert.Equal((50, 2), (ShopManager.Instance.lols, PhotoSelector.Instance.CurrentPrice));
 
-        SwapFaces.editedTexture = Picture(400, 300, Blue);
+        SwapFaces.editedTexture = Picture(1600, 1200, Blue);
+        Run(Press); // the next swap waits for its own count of faces
+        Assert.True(Obj("NoFaceDetection").activeSelf);
         var old = Find<SwapFaces>();
         Run("click SwapFaces.OnBackButton", "wait 1");
         Assert.False(Obj("OneFaceDetection").activeSelf);
@@ -114,10 +116,15 @@ public class SwapTests : SwapFlow
     public void ShakeSwapsAgainOnlyAfterTheSwapEnds()
     {
         Edit(Faces);
+        Run("tap 540 960");
+        Assert.True(Obj("StonePhotoShatter").activeSelf);
         Run("shake", "wait 0.5", "shake", "wait 8");
+        Assert.False(Obj("StonePhotoShatter").activeSelf);
         Assert.Equal(1, Count("Sound: break"));
-        Assert.NotNull(Find<SwapFaces>()._swappedSprite);
+        var first = Find<SwapFaces>()._swappedSprite.texture;
         Run("shake");
         Assert.Equal(2, Count("Sound: break"));
+        Run("wait 8");
+        Assert.True(first == null && Find<SwapFaces>()._swappedSprite.texture != null);
     }
 }

@@ -63,6 +63,8 @@ public class TalkingFaceTests : SwapFlow
         Assert.True(Find<VoiceMouthCropFaceSync>().isActiveAndEnabled);
         Run("voice " + Wav(0.2f), "wait 0.5");
         Assert.Equal(0, Count("VoiceRepeater: talking start"));
+        Run(Press);
+        Assert.DoesNotContain(Debug.lines, l => l.StartsWith("Exception"));
     }
 
     [Fact]

@@ -69,9 +69,11 @@ public class UtilityTests : AppTest
     {
         var source = Quarter();
         AssertCorners(TextureScaler.scaled(source, 16, 12), 16, 12);
+        Assert.True(RenderTexture.active == null);
         AssertCorners(source, 8, 8);
         TextureScaler.scale(source, 4, 4);
         AssertCorners(source, 4, 4);
+        Assert.True(RenderTexture.active == null);
     }
 
     static double Area(DelaunayTriangle t)

@@ -19,6 +19,7 @@ namespace OpenCVForUnity
 
         public Mat() { }
         public Mat(int rows, int cols, int type) { create(rows, cols, type); }
+        public void Dispose() { data = new byte[0]; }
 
         internal void create(int rows, int cols, int type)
         {
