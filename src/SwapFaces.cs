@@ -319,7 +319,7 @@ public class SwapFaces : MonoBehaviour
 		}
 		GetComponent<ShakingLogic> ().canSwap = true;
 		PhotoSelector.Instance.PutTalkingFace (false);
-		// Clearing the flag here lets the next DetectFaces wait for its own worker thread.
+		// The result is shown; DetectFaces clears the flag again before each worker thread.
 		_showNewImage = false;
 		newImage.gameObject.SetActive (true);
 		saveB.SetActive(true);
