@@ -1,4 +1,4 @@
-// Tests of the online pictures (issue 8): downloads, the house advert, the star of the day and
+// Tests of the online pictures: downloads, the house advert, the star of the day and
 // the web photo search, all through the content server stand-in.
 using System;
 using System.IO;

@@ -1,4 +1,4 @@
-// Tests of sharing, saving and rating (issue 10): the share panel, the screenshot shares, crop and
+// Tests of sharing, saving and rating: the share panel, the screenshot shares, crop and
 // share, the video encoder, the progress object and the popups.
 using System.IO;
 using System.Linq;

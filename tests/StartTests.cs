@@ -1,4 +1,4 @@
-// The start issue's jobs: Splash and the detector's preload, low memory, the scene loader, coins kept.
+// The start's jobs: Splash and the detector's preload, low memory, the scene loader, coins kept.
 using System.Threading;
 using UnityEngine;
 using UnityEngine.UI;

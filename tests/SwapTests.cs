@@ -1,4 +1,4 @@
-// The face swap (issue 4): swap, one face or none, show original, save, back, shake, taps.
+// The face swap: swap, one face or none, show original, save, back, shake, taps.
 using System.IO;
 using System.Linq;
 using UnityEngine;

@@ -1,4 +1,4 @@
-// The talking face (issue 11): the swapped mouth talks back what the microphone hears; the voice sprite sample.
+// The talking face: the swapped mouth talks back what the microphone hears; the voice sprite sample.
 using System;
 using System.Collections.Generic;
 using System.IO;
