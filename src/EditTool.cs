@@ -414,7 +414,7 @@ public class EditTool : MonoBehaviour
                 {
                     firstTexture = tempTexRef = editImage.sprite.texture;
                     SwapFaces.editedTexture = editImage.sprite.texture;
-                    PhotoSelector.FirstPrice = PhotoSelector.isWebPhoto ? 2 : 1;
+                    PhotoSelector.FirstPrice = PhotoSelector.isWebPhoto ? Constants.LOLS_FOR_WEB_PHOTO : Constants.LOLS_FOR_PHOTO_SELECT;
                     PhotoSelector.CurrentIndex = 1;
                     PhotoSelector.isTwoPhoto = true;
                     StartCoroutine(LoadingScreen(SceneManager.LoadSceneAsync("2DFaceSwapper")));
@@ -423,7 +423,7 @@ public class EditTool : MonoBehaviour
                 {
                     secondTexture = tempTexRef = editImage.sprite.texture;
                     SwapFaces.editedTexture = MergeTwoPhoto(firstTexture, secondTexture);
-                    PhotoSelector.SecondPrice = PhotoSelector.isWebPhoto ? 2 : 1;
+                    PhotoSelector.SecondPrice = PhotoSelector.isWebPhoto ? Constants.LOLS_FOR_WEB_PHOTO : Constants.LOLS_FOR_PHOTO_SELECT;
                     PhotoSelector.CurrentIndex = 1;
                     PhotoSelector.IsReplacePhoto = true;
                     PhotoSelector.isTwoPhoto = true;

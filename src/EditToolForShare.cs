@@ -327,7 +327,7 @@ public class EditToolForShare : MonoBehaviour
 			{
 				firstTexture = tempTexRef = editImage.sprite.texture;
 				SwapFaces.editedTexture = editImage.sprite.texture;
-				PhotoSelector.FirstPrice = PhotoSelector.isWebPhoto ? 2 : 1;
+				PhotoSelector.FirstPrice = PhotoSelector.isWebPhoto ? Constants.LOLS_FOR_WEB_PHOTO : Constants.LOLS_FOR_PHOTO_SELECT;
 				PhotoSelector.CurrentIndex = 1;
 				StartCoroutine(LoadingScreen(SceneManager.LoadSceneAsync("2DFaceSwapper")));
 			}
@@ -335,7 +335,7 @@ public class EditToolForShare : MonoBehaviour
 			{
 				secondTexture = tempTexRef = editImage.sprite.texture;
 				SwapFaces.editedTexture = MergeTwoPhoto(firstTexture, secondTexture);
-				PhotoSelector.SecondPrice = PhotoSelector.isWebPhoto ? 2 : 1;
+				PhotoSelector.SecondPrice = PhotoSelector.isWebPhoto ? Constants.LOLS_FOR_WEB_PHOTO : Constants.LOLS_FOR_PHOTO_SELECT;
 				PhotoSelector.CurrentIndex = 1;
 				PhotoSelector.isTwoPhoto = true;
 				StartCoroutine(LoadingScreen(SceneManager.LoadSceneAsync("2DFaceSwapper")));
