@@ -58,7 +58,6 @@ public class AnimController : MonoBehaviour {
         // The first touch is used when any exist; otherwise the mouse position is used.
         Vector3 mousePosScaled = Camera.main.ScreenToWorldPoint(Input.touchCount > 0 ? (Vector3)Input.GetTouch(0).position : Input.mousePosition);
 
-        int newX, newY;
         Vector3 parentSizes = gameObject.transform.localScale;
         if (allowBurn)
         {

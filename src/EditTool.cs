@@ -90,8 +90,6 @@ public class EditTool : MonoBehaviour
         {
             ActivateEditElements();
             editElementsRect.parent.gameObject.SetActive(false);
-
-            Image tempB = editImage;
         }
 
         BackShareButton.SetActive(true);
@@ -221,10 +219,9 @@ public class EditTool : MonoBehaviour
     /// </summary>
     private float CalculateScaleCoef(Texture2D tex)
     {
-        float hCoef = (float)tex.width / (canvasRect.sizeDelta.x - (IsShare ? 150 : 50));
-        float wCoef = (float)tex.height / (canvasRect.sizeDelta.y - (IsShare ? 150 : 50));
-        float res = hCoef >= wCoef ? hCoef : wCoef;
-        return res;
+        float hCoef = tex.width / (canvasRect.sizeDelta.x - (IsShare ? 150 : 50));
+        float vCoef = tex.height / (canvasRect.sizeDelta.y - (IsShare ? 150 : 50));
+        return hCoef >= vCoef ? hCoef : vCoef;
     }
 
 
@@ -367,7 +364,7 @@ public class EditTool : MonoBehaviour
     /// </summary>
     public Texture2D MergeTwoPhoto(Texture2D firstObj, Texture2D secondObj)
     {
-        float t = (float)firstObj.height / (float)secondObj.height;
+        float t = (float)firstObj.height / secondObj.height;
         if (firstObj.width < secondObj.width)
         {
             firstObj = ResizeTexture.ResizeSourceTexture(firstObj, ImageFilterMode.Average, Mathf.Floor(firstObj.width / t), Mathf.Floor(firstObj.height / t));
@@ -583,18 +580,7 @@ public class EditTool : MonoBehaviour
 
         Vector2 clampPos = new Vector2(Mathf.Clamp(newPos.x, left, right), Mathf.Clamp(newPos.y, bottom, top));
 
-        Vector2 lerpPos = Vector2.Lerp(moverRect.localPosition, clampPos, .2f);
-
-
         RectTransformUtility.WorldToScreenPoint(Camera.current, Points[3].localPosition);
-
-        Vector2 p1 =Points[0].localPosition;
-        Vector2 p2 = Points[1].localPosition;
-        Vector2 p3 = Points[2].localPosition;
-        Vector2 p4 = Points[3].localPosition;
-
-        float hSize = p2.x - p1.x;
-        float wSize = p1.y - p3.y;
 
         Rect rect = editImage.GetComponent<RectTransform>().rect;
         // The dragged point is clamped to the image rect so the crop cannot extend past the
@@ -640,9 +626,9 @@ public class EditTool : MonoBehaviour
         Vector2 p4 = Points[3].localPosition;
 
         float hSize = p2.x - p1.x;
-        float wSize = p1.y - p3.y;
+        float vSize = p1.y - p3.y;
 
-        maskRect.SetSize(new Vector2(hSize, wSize));
+        maskRect.SetSize(new Vector2(hSize, vSize));
 
         maskRect.SetLeftTopPosition(p1);
         maskRect.SetRightTopPosition(p2);

@@ -18,8 +18,8 @@ public class FaceRotator : MonoBehaviour
 
 	private void Start()
 	{
-		cachedTransform = base.transform;
-		radius = base.transform.lossyScale.x / 15f;
+		cachedTransform = transform;
+		radius = transform.lossyScale.x / 15f;
 		newPos = cachedTransform.position;
 	}
 

@@ -9,7 +9,7 @@ public class ForceSortLayer : MonoBehaviour
 
 	private void Start()
 	{
-		SetSortLayer(base.transform);
+		SetSortLayer(transform);
 	}
 
 	private void Update()
@@ -17,24 +17,24 @@ public class ForceSortLayer : MonoBehaviour
 		// In the editor, this reapplies every frame so inspector edits show immediately.
 		if (!Application.isPlaying)
 		{
-			SetSortLayer(base.transform);
+			SetSortLayer(transform);
 		}
 	}
 
 	private void SetSortLayer(Transform root)
 	{
-		Renderer component = root.GetComponent<Renderer>();
-		if (component != null)
+		Renderer rend = root.GetComponent<Renderer>();
+		if (rend != null)
 		{
-			component.sortingLayerName = sortLayer;
-			component.sortingOrder = layerorder;
+			rend.sortingLayerName = sortLayer;
+			rend.sortingOrder = layerorder;
 			// sharedMaterials are shared assets, so every renderer using them gets this queue.
-			if (component.sharedMaterials != null)
+			if (rend.sharedMaterials != null)
 			{
-				for (int i = 0; i < component.sharedMaterials.Length; i++)
+				for (int i = 0; i < rend.sharedMaterials.Length; i++)
 				{
 					// The queue is layerorder + 10000.
-					component.sharedMaterials[i].renderQueue = layerorder + 10000;
+					rend.sharedMaterials[i].renderQueue = layerorder + 10000;
 				}
 			}
 		}

@@ -18,7 +18,7 @@ public class GooglePaymentManager : MonoBehaviour {
 	public static void AddKicks(int num)
 	{
 		if(null != ShopManager.Instance)
-			ShopManager.Instance.ModLols((int)num);
+			ShopManager.Instance.ModLols(num);
 	}
 	void Awake()
 	{

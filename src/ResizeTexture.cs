@@ -16,10 +16,10 @@ public class ResizeTexture : MonoBehaviour
 		Vector2 vSourceSize = new Vector2(pSource.width, pSource.height);
 		
 		//*** Calculate New Size
-		float xWidth = Mathf.RoundToInt((float)sizeX);
+		float xWidth = Mathf.RoundToInt(sizeX);
 		// Sizes are rounded, so 99.6 becomes 100. A zero size makes every division below produce
 		// infinity or NaN.
-		float xHeight = Mathf.RoundToInt((float)sizeY);
+		float xHeight = Mathf.RoundToInt(sizeY);
 		
 		
 		//*** Make New
@@ -119,7 +119,7 @@ public class ResizeTexture : MonoBehaviour
 				}
 				
 				//*** Average Color
-				aColor[i] = oColorTemp / (float)xGridCount;
+				aColor[i] = oColorTemp / xGridCount;
 			}
 		}
 		

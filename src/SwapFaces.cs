@@ -70,7 +70,7 @@ public class SwapFaces : MonoBehaviour
 	Vector3 FixStoneScaleSize (Texture2D image)
 	{
 		float multiplicator = 9.5f;
-		Vector3 localScale = new Vector3 ((float)image.width, 1f, (float)image.height);
+		Vector3 localScale = new Vector3 (image.width, 1f, image.height);
 
 		Screen.orientation = Screen.orientation;
 
@@ -200,7 +200,7 @@ public class SwapFaces : MonoBehaviour
 
 		foreach (var rect in detectResult.ToArray ()) {
 			//detect face points
-			UnityEngine.Rect openCVRectAngle = new UnityEngine.Rect ((float)rect.x, (float)rect.y, (float)rect.width, (float)rect.height);
+			UnityEngine.Rect openCVRectAngle = new UnityEngine.Rect (rect.x, rect.y, rect.width, rect.height);
 
 			List<Vector2> points = faceLandmarkDetector.DetectLandmark (openCVRectAngle);
 			// A face with no landmarks is dropped from both lists, so they keep the same order.
@@ -258,9 +258,9 @@ public class SwapFaces : MonoBehaviour
 
 				sourceNumber = faceIds [i];
 				destinationNumber = faceIds [i + 1];
-				UnityEngine.Rect sourceOpenCVRectAngle = new UnityEngine.Rect ((float)detectResult [sourceNumber].x, (float)detectResult [sourceNumber].y, (float)detectResult [sourceNumber].width, (float)detectResult [sourceNumber].height);
-				UnityEngine.Rect destinationOpenCVRectAngle = new UnityEngine.Rect ((float)detectResult [destinationNumber].x, (float)detectResult [destinationNumber].y, (float)detectResult [destinationNumber].width, (float)detectResult [destinationNumber].height);
-				Scalar randomColor = new Scalar ((double)random.Next (0, 256), (double)random.Next (0, 256), (double)random.Next (0, 256), 255);
+				UnityEngine.Rect sourceOpenCVRectAngle = new UnityEngine.Rect (detectResult [sourceNumber].x, detectResult [sourceNumber].y, detectResult [sourceNumber].width, detectResult [sourceNumber].height);
+				UnityEngine.Rect destinationOpenCVRectAngle = new UnityEngine.Rect (detectResult [destinationNumber].x, detectResult [destinationNumber].y, detectResult [destinationNumber].width, detectResult [destinationNumber].height);
+				Scalar randomColor = new Scalar (random.Next (0, 256), random.Next (0, 256), random.Next (0, 256), 255);
 				OpenCVForUnityUtils.DrawFaceRect (rgbaMat, sourceOpenCVRectAngle, randomColor, 2);
 				OpenCVForUnityUtils.DrawFaceRect (rgbaMat, destinationOpenCVRectAngle, randomColor, 2);
 			}

@@ -4,24 +4,24 @@ public class TextureScaler
 {
 	public static Texture2D scaled(Texture2D src, int width, int height, FilterMode mode = FilterMode.Trilinear)
 	{
-		Rect obj = new Rect(0f, 0f, width, height);
+		Rect texR = new Rect(0f, 0f, width, height);
 		// _gpu_scale leaves its render texture as the active target. ReadPixels right after it
 		// reads the scaled image, so nothing may render in between; then it is released.
 		_gpu_scale(src, width, height, mode);
-		Texture2D texture2D = new Texture2D(width, height, TextureFormat.ARGB32, true);
-		texture2D.Resize(width, height);
-		texture2D.ReadPixels(obj, 0, 0, true);
+		Texture2D result = new Texture2D(width, height, TextureFormat.ARGB32, true);
+		result.Resize(width, height);
+		result.ReadPixels(texR, 0, 0, true);
 		Object.Destroy(RenderTexture.active);
 		RenderTexture.active = null;
-		return texture2D;
+		return result;
 	}
 
 	public static void scale(Texture2D tex, int width, int height, FilterMode mode = FilterMode.Trilinear)
 	{
-		Rect obj = new Rect(0f, 0f, width, height);
+		Rect texR = new Rect(0f, 0f, width, height);
 		_gpu_scale(tex, width, height, mode);
 		tex.Resize(width, height);
-		tex.ReadPixels(obj, 0, 0, true);
+		tex.ReadPixels(texR, 0, 0, true);
 		Object.Destroy(RenderTexture.active);
 		RenderTexture.active = null;
 		tex.Apply(true);

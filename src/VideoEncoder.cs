@@ -82,9 +82,7 @@ public class VideoEncoder : MonoBehaviour {
 
 	public static string GetExternalStorage(){
 		if (jc == null) Init ();
-		string result = jc.CallStatic<string>("GetExternalStorage");
-	
-		return result;
+		return jc.CallStatic<string>("GetExternalStorage");
 	}
 
 }

@@ -251,11 +251,6 @@ public class WebSearch : MonoBehaviour
 
         ImagePreview.sprite = imgSprite;
 
-
-        float coefX = tex.width / canvasRect.sizeDelta.x;
-        float coefY = tex.height / canvasRect.sizeDelta.y;
-        float finalScale = coefX >= coefY ? coefX : coefY;
-
         AccertButton.SetActive(true);
 
     }
