@@ -213,7 +213,7 @@ public static class Scenes
             Img("Progress", image.transform).enabled = false;
             web.WebImages.Add(image);
         }
-        web.AccertButton = Img("AcceptButton", web.transform, false).gameObject;
+        web.AcceptButton = Img("AcceptButton", web.transform, false).gameObject;
         web.WaitTextGameObject = Label("WaitText", web.transform, false).gameObject;
         progress.monitors = new[] { loader.processing, web.WaitTextGameObject };
 

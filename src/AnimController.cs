@@ -21,7 +21,7 @@ public class AnimController : MonoBehaviour {
 
     public static AnimController Instance;
 
-    private List<int> walsList;
+    private List<int> wallsList;
 
     protected void Awake()
     {

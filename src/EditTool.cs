@@ -21,7 +21,7 @@ public class EditTool : MonoBehaviour
     private Texture2D _editTexture;
 
     private Vector2 _halfImageSize;
-    private bool _isCroped;
+    private bool _isCropped;
 
     private int _rotateDirection;
     public GameObject BackShareButton;
@@ -116,7 +116,7 @@ public class EditTool : MonoBehaviour
     /// </summary>
     public void ActivateEditElements()
     {
-        if (!_isCroped)
+        if (!_isCropped)
         {
             // The mask is toggled only before a crop; after CutImage it stays hidden.
             maskRect.gameObject.SetActive(!maskRect.gameObject.activeInHierarchy);
@@ -125,7 +125,7 @@ public class EditTool : MonoBehaviour
         if (active == 1)
         {
             editElementsRect.gameObject.SetActive(true);
-            if (!_isCroped)
+            if (!_isCropped)
             {
                 editImage.color = _colorBG;
             }
@@ -159,7 +159,7 @@ public class EditTool : MonoBehaviour
     public void CancelAllChanges()
     {
         Start();
-        _isCroped = false;
+        _isCropped = false;
         editElementsRect.GetChild(0).gameObject.SetActive(false);
         editElementsRect.GetChild(3).gameObject.SetActive(true);
         maskRect.localPosition = Vector3.zero;
@@ -261,7 +261,7 @@ public class EditTool : MonoBehaviour
         editImage.SetNativeSize();
         editImage.rectTransform.sizeDelta = editImage.rectTransform.sizeDelta / CalculateScaleCoef(editImage.sprite.texture);
         maskRect.gameObject.SetActive(false);
-        _isCroped = true;
+        _isCropped = true;
     }
 
     private void ScaleImage(RectTransform scaleObjRect)

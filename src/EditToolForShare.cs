@@ -20,7 +20,7 @@ public class EditToolForShare : MonoBehaviour
 
 	private Vector2 _halfImageSize;
 
-	private bool _isCroped;
+	private bool _isCropped;
 
 	private int _rotateDirection;
 
@@ -81,7 +81,7 @@ public class EditToolForShare : MonoBehaviour
 
 	public void ActivateEditElements()
 	{
-		if (!_isCroped)
+		if (!_isCropped)
 		{
 			maskRect.gameObject.SetActive(!maskRect.gameObject.activeInHierarchy);
 		}
@@ -91,7 +91,7 @@ public class EditToolForShare : MonoBehaviour
 		if (active == 1)
 		{
 			editElementsRect.gameObject.SetActive(true);
-			if (!_isCroped)
+			if (!_isCropped)
 			{
 				editImage.color = _colorBG;
 			}
@@ -126,7 +126,7 @@ public class EditToolForShare : MonoBehaviour
 		// Start rebuilds the sprite from selectedTexture, which discards every crop and rotation
 		// made so far.
 		Start();
-		_isCroped = false;
+		_isCropped = false;
 		editElementsRect.GetChild(0).gameObject.SetActive(false);
 		editElementsRect.GetChild(3).gameObject.SetActive(true);
 		maskRect.localPosition = Vector3.zero;
@@ -207,7 +207,7 @@ public class EditToolForShare : MonoBehaviour
 		editImage.rectTransform.sizeDelta /= CalculateScaleCoef(editImage.sprite.texture);
 		maskRect.gameObject.SetActive(false);
 		// Once cropped, ActivateEditElements no longer re-shows the mask or dims the image.
-		_isCroped = true;
+		_isCropped = true;
 	}
 
 	private void ScaleImage(RectTransform scaleObjRect)

@@ -2,10 +2,10 @@ using UnityEngine;
 
 public class ShowAdmob : MonoBehaviour {
     private bool _prevShowad;
-    const string ADNROID_BANNER_ID = "YOUR_ANDROID_BANNER_UNIT_ID";
-    const string ADNROID_INTERSITIAL_ID = "YOUR_ANDROID_INTERSTITIAL_UNIT_ID";
+    const string ANDROID_BANNER_ID = "YOUR_ANDROID_BANNER_UNIT_ID";
+    const string ANDROID_INTERSTITIAL_ID = "YOUR_ANDROID_INTERSTITIAL_UNIT_ID";
     const string IOS_BANNER_ID = "YOUR_IOS_BANNER_UNIT_ID";
-    const string IOS_INTERSITIAL_ID = "YOUR_IOS_INTERSTITIAL_UNIT_ID";
+    const string IOS_INTERSTITIAL_ID = "YOUR_IOS_INTERSTITIAL_UNIT_ID";
     public static bool showad;
     public static bool hide;
     public static bool refreshad;
@@ -71,8 +71,8 @@ public class ShowAdmob : MonoBehaviour {
             hide = true;
             return;
         }
-        GoogleMobileAd.SetBannersUnitID(ADNROID_BANNER_ID, IOS_BANNER_ID, string.Empty);
-        GoogleMobileAd.SetInterstisialsUnitID(ADNROID_INTERSITIAL_ID, IOS_INTERSITIAL_ID, string.Empty);
+        GoogleMobileAd.SetBannersUnitID(ANDROID_BANNER_ID, IOS_BANNER_ID, string.Empty);
+        GoogleMobileAd.SetInterstisialsUnitID(ANDROID_INTERSTITIAL_ID, IOS_INTERSTITIAL_ID, string.Empty);
 
         _banner = GoogleMobileAd.CreateAdBanner(TextAnchor.UpperCenter, GADBannerSize.SMART_BANNER);
         // The banner appears only through the show and load handlers, so the hide state is
@@ -81,7 +81,7 @@ public class ShowAdmob : MonoBehaviour {
         _banner.OnLoadedAction += HandleOnAdLoaded;
         _banner.OnFailedLoadingAction += HandleOnAdFailedToLoad;
 
-        GoogleMobileAd.OnInterstitialClosed += OnInterstisialsClosed;
+        GoogleMobileAd.OnInterstitialClosed += OnInterstitialClosed;
         GoogleMobileAd.LoadInterstitialAd();
 
         _prevShowad = false;
@@ -90,7 +90,7 @@ public class ShowAdmob : MonoBehaviour {
         ShowAdmob.hide = false;
     }
 
-    void OnInterstisialsClosed()
+    void OnInterstitialClosed()
     {
         admobCount++;
         // Every third closed interstitial opens the cancel-ads popup, e.g. after the 3rd, 6th and

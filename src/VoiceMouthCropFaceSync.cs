@@ -110,10 +110,10 @@ public class VoiceMouthCropFaceSync : MonoBehaviour
 
 	IEnumerator AutoTalk()
 	{
-		float soundLegth = getSoundDuration(0);
+		float soundLength = getSoundDuration(0);
 		// One bubble every 0.1 s of the clip; a 2.35 s clip gives 23 bubbles.
-		int numOfbubbles = (int)(soundLegth/0.1f);
-		for (int i = 0; i < numOfbubbles; i++) {
+		int numOfBubbles = (int)(soundLength/0.1f);
+		for (int i = 0; i < numOfBubbles; i++) {
 			GameObject go = Instantiate(animBubblePref) as GameObject;
 			RectTransform goRect = go.GetComponent<RectTransform>();
 			goRect.SetParent(canvasRect);

@@ -12,9 +12,9 @@ public class WebSearch : MonoBehaviour
 {
 
 	/// <summary>
-	/// Determines whether CasheImages
+	/// Determines whether the loaded images are cached.
 	/// </summary>
-    public static bool casheImages = false;
+    public static bool cacheImages = false;
 
 
     JsonObj _jsonObj;
@@ -54,7 +54,7 @@ public class WebSearch : MonoBehaviour
 	public GameObject addMenu2;
 
     public List<Image> WebImages;//Images grid(7 pieaces)
-    public GameObject AccertButton;//the SelectButton image after narow image choose;
+    public GameObject AcceptButton;//the SelectButton image after narow image choose;
 
 
 
@@ -149,7 +149,7 @@ public class WebSearch : MonoBehaviour
         if (!isLoadNext)
         {
             _linkCount = _tempCount - WebImages.Count * 2;
-            if (casheImages)
+            if (cacheImages)
                 for (int i = _linkCount; i < WebImages.Count; i++)
                     WebImages[i].name = "img" + (i + 1).ToString();
         }
@@ -177,7 +177,7 @@ public class WebSearch : MonoBehaviour
                 WaitTextGameObject.SetActive(false);
                 yield break;
             }
-            if (casheImages && SavedSprites.Count > _linkCount)
+            if (cacheImages && SavedSprites.Count > _linkCount)
             {
                 WebImages[i].sprite = SavedSprites[_linkCount];
                 ++_linkCount;
@@ -202,7 +202,7 @@ public class WebSearch : MonoBehaviour
                 Texture2D tex = imageRequest.texture;
                 WebImages[i].sprite = Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), Vector2.one / 2);
                 WebImages[i].name = "img" + _linkCount;
-                if (casheImages && SavedSprites.Count <= _linkCount)
+                if (cacheImages && SavedSprites.Count <= _linkCount)
                     SavedSprites.Add(WebImages[i].sprite);
             }
             WebImages[i].enabled = true;
@@ -239,7 +239,7 @@ public class WebSearch : MonoBehaviour
 
         selectedImage.SetActive(true);
         // Accept waits for the picture, so it never takes an earlier or empty preview.
-        AccertButton.SetActive(false);
+        AcceptButton.SetActive(false);
         while (!imageRequest.isDone)
         {
             yield return 0;
@@ -251,7 +251,7 @@ public class WebSearch : MonoBehaviour
 
         ImagePreview.sprite = imgSprite;
 
-        AccertButton.SetActive(true);
+        AcceptButton.SetActive(true);
 
     }
 
@@ -282,7 +282,7 @@ public class WebSearch : MonoBehaviour
             selectedImage.GetComponentsInChildren<Button>(true)[0].gameObject.SetActive(false);
             selectedImage.SetActive(false);
 
-            AccertButton.SetActive(false);
+            AcceptButton.SetActive(false);
         }
     }
 }

@@ -43,9 +43,9 @@ public class OnlineTests : AppTest, IDisposable
         Assert.Equal(new[] { 127, 128, 0, 0, 0, 0, 0 }, Widths(web));
         Assert.True(web.previousB.activeSelf && !web.nextB.activeSelf);
         Run("click WebSearch.LoadImagesB false", "wait 2", "click WebSearch.SelectImage 5", "wait 1", "click WebSearch.CancelImage");
-        Assert.False(web.selectedImage.activeSelf || web.AccertButton.activeSelf);
+        Assert.False(web.selectedImage.activeSelf || web.AcceptButton.activeSelf);
         web.SelectImage(2);
-        Assert.True(!web.AccertButton.activeSelf || web.ImagePreview.sprite != null); // no accepting before the picture is in
+        Assert.True(!web.AcceptButton.activeSelf || web.ImagePreview.sprite != null); // no accepting before the picture is in
         Run("wait 1");
         Assert.Equal(122, web.ImagePreview.sprite.texture.width);
 
