@@ -15,7 +15,7 @@ public class GooglePaymentManager : MonoBehaviour {
 
 	public static GooglePaymentManager instance;
 	
-	public static void AddKicks(int num)
+	public static void AddLols(int num)
 	{
 		if(null != ShopManager.Instance)
 			ShopManager.Instance.ModLols(num);
@@ -79,11 +79,11 @@ public class GooglePaymentManager : MonoBehaviour {
         Debug.Log("OnProcessingConsumeProduct: " + purchase.SKU);
 
         if (purchase.SKU == LOLS_50)
-            AddKicks(50);
+            AddLols(50);
         else if (purchase.SKU == LOLS_120)
-            AddKicks(120);
+            AddLols(120);
         else if (purchase.SKU == LOLS_500)
-            AddKicks(500);
+            AddLols(500);
         else if (purchase.SKU == DEL_ADS)
         {
             PlayerPrefs.SetInt(DEL_ADS, 1);
@@ -96,7 +96,7 @@ public class GooglePaymentManager : MonoBehaviour {
         else if (purchase.SKU == VIP_VERSION)
         {
             PlayerPrefs.SetInt(VIP_VERSION, 1);
-            AddKicks(5000);
+            AddLols(5000);
             var popup = GameObject.FindObjectOfType<PopupShop>();
             if (null != popup)
                 popup.SendMessage("CheckButtons");

@@ -9,14 +9,12 @@ using UnityEngine.SceneManagement;
 public class ImageLoader : MonoBehaviour
 {
 	public static ImageLoader Instance;
-	public static ImageLoader prev_loader;
 
 	public GameObject processing;
 
 	void Awake()
 	{
 		Instance = this;
-		prev_loader = this;
 	}
 
 	public void SaveTexture(Texture2D texture, int slot)
@@ -24,7 +22,7 @@ public class ImageLoader : MonoBehaviour
 		File.WriteAllBytes(string.Format(Application.temporaryCachePath + "/oldimg{0}.png", slot), texture.EncodeToPNG());
 	}
 
-	public void LoadStartDayImage()
+	public void LoadStarDayImage()
 	{
 		processing.SetActive(false);
 		EditTool.selectedTexture = StarDay.img.texture;

@@ -54,23 +54,23 @@ public class PopupShop : MonoBehaviour {
             switch (itm) {
                 case 0:
                     PlayerPrefs.SetInt(GooglePaymentManager.VIP_VERSION, 1);
-                    GooglePaymentManager.AddKicks(5000);
+                    GooglePaymentManager.AddLols(5000);
                     break;
                 case 1:
-                    GooglePaymentManager.AddKicks(500);
+                    GooglePaymentManager.AddLols(500);
                     break;
                 case 2:
-                    GooglePaymentManager.AddKicks(200);
+                    GooglePaymentManager.AddLols(200);
                     break;
                 case 3:
                     PlayerPrefs.SetInt(GooglePaymentManager.DEL_ADS, 1);
                     ShowAdmob.showad = false;
                     break;
                 case 4:
-                    GooglePaymentManager.AddKicks(1000);
+                    GooglePaymentManager.AddLols(1000);
                     break;
                 case 5:
-                    GooglePaymentManager.AddKicks(5000);
+                    GooglePaymentManager.AddLols(5000);
                     break;
             }
             PlayerPrefs.Save();

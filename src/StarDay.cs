@@ -36,7 +36,7 @@ public class StarDay : MonoBehaviour {
         if (images.Count <= 0) {
             return;
         }
-        ImageLoader.prev_loader.processing.SetActive(true);
+        ImageLoader.Instance.processing.SetActive(true);
         Img im = images[selected];
         // The file name comes from the URL hash so each picture gets its own cache file.
         im.p_pic = Downloader.instance.Download(im.pic, "pic" + im.pic.GetHashCode() + ".jpg", false);
@@ -103,7 +103,7 @@ public class StarDay : MonoBehaviour {
         if (trytoset >= 0 && images[trytoset].p_pic.outputSprite != null) {
             img = images[trytoset].p_pic.outputSprite;
             trytoset = -1;
-            ImageLoader.prev_loader.LoadStartDayImage();            
+            ImageLoader.Instance.LoadStarDayImage();            
         }
         for (int i = 0; i < ImagesContent.childCount; i++) {
             Image btnimg = ImagesContent.GetChild(i).GetComponent<Image>();

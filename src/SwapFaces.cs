@@ -99,7 +99,7 @@ public class SwapFaces : MonoBehaviour
 		PhotoSelector.Instance.ClearRepeater();
 		Control.PlayClick ();
 		SwapCount++;
-		// Coins are only checked here; ImageApearance deducts them, and only once a swap with two
+		// Coins are only checked here; ImageAppearance deducts them, and only once a swap with two
 		// or more faces has finished.
 		if (ShopManager.Instance.lols >= PhotoSelector.Instance.CurrentPrice) {
 			if (SwapCount % 5 == 0 && needSound) {
@@ -119,14 +119,14 @@ public class SwapFaces : MonoBehaviour
 				swapAnimator.Play (firstTimeAdd ? "SwapStart" : "SwapLoop");
 				Control.PlayBreak ();
 				// The short delay lets the breaking animation start before detection begins.
-				Invoke ("Swap2", 0.3f);
+				Invoke ("StartDetectFaces", 0.3f);
 			}
 		} else {
 			PhotoSelector.Instance.OpenShop ();
 		}
 	}
 
-	void Swap2 ()
+	void StartDetectFaces ()
 	{
 		StartCoroutine (DetectFaces ());
 	}
@@ -157,7 +157,7 @@ public class SwapFaces : MonoBehaviour
 		detectResult = new List<OpenCVForUnity.Rect> ();
 		// Create and start swap faces; the flag is cleared first, so the loop waits for this thread.
 		_showNewImage = false;
-		Thread thread = new Thread(new ThreadStart(SwapB));
+		Thread thread = new Thread(new ThreadStart(DetectAndSwapFaces));
         thread.Priority = System.Threading.ThreadPriority.Lowest;
         thread.Start();
 		while (!_showNewImage) {
@@ -173,7 +173,7 @@ public class SwapFaces : MonoBehaviour
 	/// Runs off the main thread, so it touches only Mat data, the detector and plain fields, and
 	/// its result is passed back through _showNewImage.
 	/// </summary>
-	public void SwapB ()
+	public void DetectAndSwapFaces ()
 	{
 		if (useDlibFaceDetecter) {
 			OpenCVForUnityUtils.SetImage (faceLandmarkDetector, rgbaMat);
@@ -298,10 +298,10 @@ public class SwapFaces : MonoBehaviour
 		FinalNewImageSize.y = 870;
 		FinalNewImageSize.x = texture.width * 870f / texture.height;
 		newImage.GetComponent<RectTransform> ().sizeDelta = FinalNewImageSize;
-		StartCoroutine (ImageApearance ());
+		StartCoroutine (ImageAppearance ());
 	}
 
-	IEnumerator ImageApearance ()
+	IEnumerator ImageAppearance ()
 	{
 		newImage.gameObject.SetActive (false);
 		PhotoSelector.Instance.gameObject.SetActive (true);
