@@ -15,10 +15,10 @@ public class GooglePaymentManager : MonoBehaviour {
 
 	public static GooglePaymentManager instance;
 	
-	public static void AddLols(int num)
+	public static void AddLols(int amount)
 	{
 		if(null != ShopManager.Instance)
-			ShopManager.Instance.ModLols(num);
+			ShopManager.Instance.ModLols(amount);
 	}
 	void Awake()
 	{

@@ -38,9 +38,9 @@ public class ResizeTexture : MonoBehaviour
 		for(i = 0; i < xLength; i++)
 		{
 			//*** Figure out x&y
-			float xX = (float)i % xWidth;
+			float xX = i % xWidth;
 			// Destination pixels run row by row, so index 130 at width 128 is x 2, y 1.
-			float xY = Mathf.Floor((float)i / xWidth);
+			float xY = Mathf.Floor(i / xWidth);
 			
 			//*** Calculate Center
 			vCenter.x = (xX / xWidth) * vSourceSize.x;
@@ -111,7 +111,7 @@ public class ResizeTexture : MonoBehaviour
 					for(int ix = xXFrom; ix < xXTo; ix++)
 					{
 						//*** Get Color
-						oColorTemp += aSourceColor[(int)(((float)iy * vSourceSize.x) + ix)];
+						oColorTemp += aSourceColor[(int)((iy * vSourceSize.x) + ix)];
                       
 						//*** Sum
 						xGridCount++;

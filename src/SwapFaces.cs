@@ -397,13 +397,13 @@ public class SwapFaces : MonoBehaviour
 		}
 		AnimController.Instance.allowBurn = false;
 		AnimController.Instance.RemoveBurns ();
-		GameObject obj;
+		GameObject message;
 		if (faceCount == 1) {
-			obj = PhotoSelector.Instance.OneFaceDetection;
+			message = PhotoSelector.Instance.OneFaceDetection;
 		} else {
-			obj = PhotoSelector.Instance.NoFaceDetection;
+			message = PhotoSelector.Instance.NoFaceDetection;
 		}
-		obj.SetActive (true);
+		message.SetActive (true);
 		_isOriginal = true;
 		PhotoSelector.Instance.gameObject.SetActive (true);
 		return true;
