@@ -122,7 +122,7 @@ public class Downloader : MonoBehaviour {
 	/// <summary>
 	/// This throws if the file is not in the cache.
 	/// </summary>
-	public byte[] LoadTextureToFile (string fileName){
+	public byte[] LoadTextureFromFile (string fileName){
 		string filePath = Cache_path + "/" + fileName;
 		//Open Files
 		return System.IO.File.ReadAllBytes (filePath);

@@ -8,7 +8,7 @@ public class ShareMenu : MonoBehaviour {
     public GameObject all_sharepic;
     public GameObject all_sharevideo;
     public RectTransform back;
-    Vector2 end_width;
+    Vector2 end_size;
     public GameObject fb_sharepic;
     public GameObject instagram_sharepic;
     public bool open;
@@ -20,7 +20,7 @@ public class ShareMenu : MonoBehaviour {
     public Image ShareButtonImage;
     public Camera camOV;
     Vector2 size;
-    Vector2 start_width;
+    Vector2 start_size;
     GameObject trg;
     public GameObject tw_sharepic;
     public GameObject[] NeedHideObjects;
@@ -101,16 +101,16 @@ public class ShareMenu : MonoBehaviour {
 
     public void Toggle() {
         // The open height is fixed at 1070 units. Toggle resets it in case it was changed.
-        end_width.y = 1070f;
+        end_size.y = 1070f;
         Control.PlayClick();
         open = !open;
     }
 
     void Start() {
-        start_width = back.GetComponent<RectTransform>().sizeDelta;
-        size = start_width;
-        end_width = size;
-        end_width.y = 1070f;
+        start_size = back.GetComponent<RectTransform>().sizeDelta;
+        size = start_size;
+        end_size = size;
+        end_size.y = 1070f;
     }
 
     void Update() {
@@ -128,12 +128,12 @@ public class ShareMenu : MonoBehaviour {
             }
             // Exponential easing, which closes about three times the gap per second scaled by
             // frame time.
-            size.y += (end_width.y - size.y) * Time.deltaTime * 3f;
+            size.y += (end_size.y - size.y) * Time.deltaTime * 3f;
         } else if (back.gameObject.activeInHierarchy) {
-            size.y += (start_width.y - size.y) * Time.deltaTime * 3f;
+            size.y += (start_size.y - size.y) * Time.deltaTime * 3f;
             // The panel deactivates once it is within 5 units of its closed height, since easing
             // never reaches it exactly.
-            if (Mathf.Abs(start_width.y - size.y) < 5f) {
+            if (Mathf.Abs(start_size.y - size.y) < 5f) {
                 back.gameObject.SetActive(false);
             }
         }
